@@ -1,0 +1,21 @@
+using Quarafen.Internal;
+using UnityEngine;
+
+namespace Quarafen.Internal {
+    public class AndroidNotification : INotification 
+    {
+        #if UNITY_ANDROID
+        private static int UNIQUE_NOTIFICATION_ID = 0;
+
+        public void SendNotification(string title, string message, string url)
+        {
+            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
+            string ljName = "com.unity3d.player.UnityPlayerNativeActivity";
+
+            AndroidJavaClass notificationHelper = new AndroidJavaClass("io.quarafen.notificationhelper.NotificationHelper");
+            notificationHelper.CallStatic("SendNotification", currentActivity, UNIQUE_NOTIFICATION_ID++, title, message, url, ljName);
+        }
+        #endif
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using Quarafen.Interface;
+
+public class AdRevolveSampleTrigger : SampleTrigger
+{
+    public Object3dPlacement object3dControl;
+
+    protected override void SetButtonText()
+    {
+        buttonText.text = "Look Here To\nRevolve Ad";
+    }
+
+    public override void ButtonPressed()
+    {
+        object3dControl.RevolveAd();
+    }
+}
