@@ -23,10 +23,10 @@ private const float FPS_ACCUMULATION_DURATION = 0.5f;
 
 protected override void OnInit()
 {
-Utils.BindComponent(out m_fpsText, "FPSText", transform);
-Utils.BindComponent(out m_petStateDebugToggle, "PetDebugToggle", transform);
-Utils.BindGameObject(out m_battleOfflineContainer, "BattleOffline", transform);
-Utils.BindGameObject(out m_battleOnlineContainer, "BattleOnline", transform);
+Utils.BindComponent(ref m_fpsText, "FPSText", transform);
+Utils.BindComponent(ref m_petStateDebugToggle, "PetDebugToggle", transform);
+Utils.BindGameObject(ref m_battleOfflineContainer, "BattleOffline", transform);
+Utils.BindGameObject(ref m_battleOnlineContainer, "BattleOnline", transform);
 
 var timeScaleRoot = Utils.FindTransform(transform, "TimeScale", false);
 m_timeScaleButtons = timeScaleRoot.GetComponentsInChildren<Button>();

@@ -9,7 +9,7 @@ private UnityEngine.UI.Text m_infoText;
 
 protected override void OnInit()
 {
-Utils.BindComponent(out m_infoText, "InfoText", transform);
+Utils.BindComponent(ref m_infoText, "InfoText", transform);
 base.OnInit();
 }
 

@@ -30,27 +30,27 @@ private PetVisual m_petVisual;
 protected override void OnInit()
 {
 // Skin buttons
-Utils.BindComponent(out m_skinPrevPageButton, "SkinPrevPageButton", transform);
-Utils.BindComponent(out m_skinNextPageButton, "SkinNextPageButton", transform);
+Utils.BindComponent(ref m_skinPrevPageButton, "SkinPrevPageButton", transform);
+Utils.BindComponent(ref m_skinNextPageButton, "SkinNextPageButton", transform);
 m_skinButtons = new Button[ITEMS_PER_PAGE];
 for (int i = 0; i < ITEMS_PER_PAGE; i++)
-    Utils.BindComponent(out m_skinButtons[i], "SkinButton" + i, transform);
+    Utils.BindComponent(ref m_skinButtons[i], "SkinButton" + i, transform);
 
 // Pattern buttons
-Utils.BindComponent(out m_patternPrevPageButton, "PatternPrevPageButton", transform);
-Utils.BindComponent(out m_patternNextPageButton, "PatternNextPageButton", transform);
+Utils.BindComponent(ref m_patternPrevPageButton, "PatternPrevPageButton", transform);
+Utils.BindComponent(ref m_patternNextPageButton, "PatternNextPageButton", transform);
 m_patternButtons = new Button[ITEMS_PER_PAGE];
 for (int i = 0; i < ITEMS_PER_PAGE; i++)
-    Utils.BindComponent(out m_patternButtons[i], "PatternButton" + i, transform);
+    Utils.BindComponent(ref m_patternButtons[i], "PatternButton" + i, transform);
 
 // Pattern color buttons
-Utils.BindComponent(out m_patternColorPrevPageButton, "PatternColorPrevPageButton", transform);
-Utils.BindComponent(out m_patternColorNextPageButton, "PatternColorNextPageButton", transform);
+Utils.BindComponent(ref m_patternColorPrevPageButton, "PatternColorPrevPageButton", transform);
+Utils.BindComponent(ref m_patternColorNextPageButton, "PatternColorNextPageButton", transform);
 m_patternColorButtons = new Button[ITEMS_PER_PAGE];
 for (int i = 0; i < ITEMS_PER_PAGE; i++)
-    Utils.BindComponent(out m_patternColorButtons[i], "PatternColorButton" + i, transform);
+    Utils.BindComponent(ref m_patternColorButtons[i], "PatternColorButton" + i, transform);
 
-Utils.BindTransform(out m_petLocator, "PetLocator", transform);
+Utils.BindTransform(ref m_petLocator, "PetLocator", transform);
 
 base.OnInit();
 }

@@ -103,7 +103,7 @@ public class BattleArenaProgressDisplay : Display
     //--------------------------------------------------------------------------
     private 
     void OnPetAdvanced( BattlePet pet ) {
-        int position = (pet.side == Side.PET) ? pet.position : -pet.position;
+        int position = (pet.side == Side.PLAYER) ? pet.position : -pet.position;
         Animate( (float) position / (float)m_totalPositions );
     }
 

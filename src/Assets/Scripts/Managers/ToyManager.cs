@@ -3,8 +3,6 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 
-using Google.ProtocolBuffers;
-
 public class ToyManager : ManagerBase
 {
 	// global ///

@@ -1,0 +1,132 @@
+// The host does Unity's part: it builds the boot scene, runs frames of 1/60 s paced to the clock, and
+// reads the player's commands from standard input, one a line, standing for the headset and its button.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			Scenes.Register();
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+				if (words.Length == 0)
+				{
+					continue;
+				}
+				Console.WriteLine("> " + line.Trim());
+				string argument = words.Length > 1 ? words[1] : null;
+				switch (words[0])
+				{
+					case "wait":
+						float seconds;
+						if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+						{
+							Console.WriteLine("wait <seconds>");
+							break;
+						}
+						Run(Mathf.RoundToInt(seconds / Engine.FRAME_DURATION));
+						break;
+
+					case "look":
+						Look(argument);
+						break;
+
+					case "press":
+						Engine.SetButton("Fire1", true);
+						Run(1);
+						Engine.SetButton("Fire1", false);
+						break;
+
+					case "status":
+						Status();
+						break;
+
+					case "quit":
+						Quit();
+						return 0;
+
+					default:
+						Console.WriteLine("commands: look [object], press, wait <seconds>, status, quit");
+						break;
+				}
+			}
+			Quit();
+			return 0;
+		}
+
+		private static void Run(int frames)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			for (int i = 1; i <= frames; i++)
+			{
+				Engine.Frame();
+				int ahead = (int)(i * Engine.FRAME_DURATION * 1000 - clock.ElapsedMilliseconds);
+				if (ahead > 0)
+				{
+					Thread.Sleep(ahead);
+				}
+			}
+		}
+
+		// Turns the head toward the object, or back to the horizon ahead.
+		private static void Look(string name)
+		{
+			Transform head = VRInputController.instance.transform;
+			if (name == null)
+			{
+				head.localRotation = Quaternion.identity;
+				return;
+			}
+			GameObject target = GameObject.Find(name);
+			if (target == null)
+			{
+				Console.WriteLine("nothing called '" + name + "' to look at");
+				return;
+			}
+			head.rotation = Quaternion.LookRotation(target.transform.position - head.position);
+		}
+
+		private static void Status()
+		{
+			Room room = RoomManager.instance.currentRoom;
+			Profile profile = Profile.instance;
+			ProfilePet pet = profile.pet;
+			Console.WriteLine("room: " + (room != null ? room.properties.name : "none"));
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
+				"profile: sessions {0}, gate intro {1}", profile.meta.sessions, profile.progressGates.IsOpen("intro") ? "open" : "closed"));
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
+				"pet: level {0}, xp {1}, energy {2:F2}, happiness {3:F2}, health {4:F2}, hunger {5:F2}, weight {6:F2}, looks {7}/{8}/{9}",
+				pet.evolutionLevel, pet.xp, pet.energy, pet.happiness, pet.health, pet.hunger, pet.weight, pet.skin, pet.pattern, pet.patternColor));
+			IntroPet introPet = UnityEngine.Object.FindObjectOfType<IntroPet>();
+			if (introPet != null)
+			{
+				Console.WriteLine("pet state: " + State(introPet) + " at " + introPet.transform.position);
+			}
+			GazeTarget target = VRInputController.instance.currentTarget;
+			Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
+				"looking at: {0}", target != null ? target.name + string.Format(CultureInfo.InvariantCulture, " (selection {0:F2})", VRInputController.instance.selectionProgress) : "nothing"));
+		}
+
+		// The private state of a scene object, as Unity's inspector shows it.
+		private static object State(MonoBehaviour behaviour)
+		{
+			return behaviour.GetType().GetField("m_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(behaviour);
+		}
+
+		private static void Quit()
+		{
+			Engine.Broadcast("OnApplicationQuit");
+		}
+	}
+}

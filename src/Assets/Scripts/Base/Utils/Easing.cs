@@ -1,0 +1,50 @@
+using UnityEngine;
+
+public enum EasingType
+{
+	LINEAR,
+	IN_CUBIC,
+	OUT_CUBIC
+}
+
+// Interpolates from one value to another over a duration, shaped by an easing curve.
+public static class Easing
+{
+	public static float Apply(float from, float to, float time, float duration, EasingType type)
+	{
+		return from + (to - from) * Evaluate(time, duration, type);
+	}
+
+	public static Vector3 Apply(Vector3 from, Vector3 to, float time, float duration, EasingType type)
+	{
+		return Vector3.LerpUnclamped(from, to, Evaluate(time, duration, type));
+	}
+
+	public static Quaternion Apply(Quaternion from, Quaternion to, float time, float duration, EasingType type)
+	{
+		return Quaternion.SlerpUnclamped(from, to, Evaluate(time, duration, type));
+	}
+
+	public static Color Apply(Color from, Color to, float time, float duration, EasingType type)
+	{
+		return from + (to - from) * Evaluate(time, duration, type);
+	}
+
+	// Progress 0..1 of the time through the duration, eased.
+	public static float Evaluate(float time, float duration, EasingType type)
+	{
+		float t = (duration > 0.0f) ? Mathf.Clamp01(time / duration) : 1.0f;
+
+		switch (type)
+		{
+			case EasingType.IN_CUBIC:
+				return t * t * t;
+
+			case EasingType.OUT_CUBIC:
+				return 1.0f - Mathf.Pow(1.0f - t, 3.0f);
+
+			default:
+				return t;
+		}
+	}
+}

@@ -1,0 +1,80 @@
+using System.Text;
+using UnityEngine;
+
+public static class Utils
+{
+	// Binds a component on the object of that name: under the parent when one is given, else in the scene.
+	public static bool BindComponent<T>(ref T component, string name, Transform parent = null) where T : Component
+	{
+		Transform t = Find(name, parent);
+		component = (t != null) ? t.GetComponent<T>() : null;
+		return Report(component != null, typeof(T).Name, name, parent);
+	}
+
+	public static bool BindTransform(ref Transform transform, string name, Transform parent = null)
+	{
+		transform = Find(name, parent);
+		return Report(transform != null, "Transform", name, parent);
+	}
+
+	// Depth-first search of the descendants of root for an object of that name.
+	public static Transform FindTransform(Transform root, string name, bool includeInactive = true)
+	{
+		for (int i = 0; i < root.childCount; i++)
+		{
+			Transform child = root.GetChild(i);
+			if (!includeInactive && !child.gameObject.activeSelf)
+			{
+				continue;
+			}
+			if (child.name == name)
+			{
+				return child;
+			}
+			Transform found = FindTransform(child, name, includeInactive);
+			if (found != null)
+			{
+				return found;
+			}
+		}
+		return null;
+	}
+
+	public static T GetRandomElement<T>(T[] array)
+	{
+		return array[Random.Range(0, array.Length)];
+	}
+
+	// Lower case, letters and digits only: "Food-Item" and "fooditem" are the same.
+	public static string NormalizedString(string s)
+	{
+		StringBuilder sb = new StringBuilder();
+		foreach (char c in s)
+		{
+			if (char.IsLetterOrDigit(c))
+			{
+				sb.Append(char.ToLowerInvariant(c));
+			}
+		}
+		return sb.ToString();
+	}
+
+	private static Transform Find(string name, Transform parent)
+	{
+		if (parent != null)
+		{
+			return FindTransform(parent, name);
+		}
+		GameObject go = GameObject.Find(name);
+		return (go != null) ? go.transform : null;
+	}
+
+	private static bool Report(bool found, string type, string name, Transform parent)
+	{
+		if (!found)
+		{
+			Debug.LogWarningFormat("Utils: no {0} '{1}' found{2}", type, name, (parent != null) ? " under '" + parent.name + "'" : string.Empty);
+		}
+		return found;
+	}
+}

@@ -1,0 +1,404 @@
+// Stand-in for the Unity engine: time, input, application, logging, resources, and the art and sound
+// components. Art is a blank placeholder; sounds play silently for their clip's length; an animator state
+// plays for one second of game time.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float time { get; private set; }
+		public static float timeScale { get; set; } = 1.0f;
+
+		internal static void Advance(float frame)
+		{
+			unscaledDeltaTime = frame;
+			deltaTime = frame * timeScale;
+			time += deltaTime;
+		}
+	}
+
+	public static class Input
+	{
+		private static readonly Dictionary<string, bool> s_requested = new Dictionary<string, bool>();
+		private static readonly Dictionary<string, bool> s_current = new Dictionary<string, bool>();
+		private static readonly Dictionary<string, bool> s_previous = new Dictionary<string, bool>();
+
+		internal static void Set(string button, bool pressed)
+		{
+			s_requested[button] = pressed;
+		}
+
+		internal static void Advance()
+		{
+			foreach (KeyValuePair<string, bool> kvp in s_current)
+			{
+				s_previous[kvp.Key] = kvp.Value;
+			}
+			foreach (KeyValuePair<string, bool> kvp in s_requested)
+			{
+				s_current[kvp.Key] = kvp.Value;
+			}
+		}
+
+		private static bool Get(Dictionary<string, bool> states, string button)
+		{
+			bool value;
+			return states.TryGetValue(button, out value) && value;
+		}
+
+		public static bool GetButton(string buttonName)
+		{
+			return Get(s_current, buttonName);
+		}
+
+		public static bool GetButtonDown(string buttonName)
+		{
+			return Get(s_current, buttonName) && !Get(s_previous, buttonName);
+		}
+
+		public static bool GetButtonUp(string buttonName)
+		{
+			return !Get(s_current, buttonName) && Get(s_previous, buttonName);
+		}
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+	}
+
+	public static class Screen
+	{
+		public static int sleepTimeout { get; set; }
+	}
+
+	public static class Application
+	{
+		public static bool runInBackground { get; set; }
+		public static int targetFrameRate { get; set; }
+
+		public static string persistentDataPath
+		{
+			get { return Engine.persistentDataPath; }
+		}
+
+		public static string dataPath
+		{
+			get { return AppContext.BaseDirectory; }
+		}
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message)
+		{
+			Console.Out.WriteLine(message);
+		}
+
+		public static void LogFormat(string format, params object[] args)
+		{
+			Log(string.Format(format, args));
+		}
+
+		public static void LogWarning(object message)
+		{
+			Log("Warning: " + message);
+		}
+
+		public static void LogWarningFormat(string format, params object[] args)
+		{
+			LogWarning(string.Format(format, args));
+		}
+
+		public static void LogError(object message)
+		{
+			Log("Error: " + message);
+		}
+
+		public static void LogErrorFormat(string format, params object[] args)
+		{
+			LogError(string.Format(format, args));
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Log("Exception: " + exception);
+		}
+	}
+
+	// Loads text assets from the Resources folder beside the game, prefabs the host registered,
+	// and blank placeholders for art.
+	public static class Resources
+	{
+		private static readonly string[] TEXT_EXTENSIONS = { ".xml", ".txt", ".json", ".bytes" };
+
+		public static Object Load(string path)
+		{
+			GameObject prefab = Engine.GetPrefab(path);
+			if (prefab != null)
+			{
+				return prefab;
+			}
+			foreach (string extension in TEXT_EXTENSIONS)
+			{
+				string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + extension);
+				if (File.Exists(file))
+				{
+					return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
+				}
+			}
+			return null;
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			T asset = Load(path) as T;
+			if (asset == null && !string.IsNullOrEmpty(path) && !typeof(Component).IsAssignableFrom(typeof(T)) && typeof(T) != typeof(GameObject))
+			{
+				asset = (T)Activator.CreateInstance(typeof(T), true);
+				asset.name = Path.GetFileName(path);
+			}
+			return asset;
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			return new AsyncOperation { isDone = true };
+		}
+	}
+
+	public class TextAsset : Object
+	{
+		internal TextAsset(string text)
+		{
+			this.text = text;
+		}
+
+		public string text { get; private set; }
+	}
+
+	public class Texture : Object
+	{
+	}
+
+	public class AudioClip : Object
+	{
+		// A blank clip lasts one second.
+		public float length
+		{
+			get { return 1.0f; }
+		}
+	}
+
+	public class Material : Object
+	{
+		private readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
+
+		public void SetColor(string propertyName, Color value)
+		{
+			m_properties[propertyName] = value;
+		}
+
+		public void SetTexture(string propertyName, Texture value)
+		{
+			m_properties[propertyName] = value;
+		}
+	}
+
+	public class Renderer : Component
+	{
+		public Material material { get; set; }
+	}
+
+	public class Camera : Behaviour
+	{
+		public static Camera main
+		{
+			get
+			{
+				foreach (Camera camera in Object.FindObjectsOfType<Camera>())
+				{
+					if (camera.tag == "MainCamera" && camera.enabled)
+					{
+						return camera;
+					}
+				}
+				return null;
+			}
+		}
+	}
+
+	public class AudioListener : Behaviour
+	{
+	}
+
+	public enum AudioRolloffMode
+	{
+		Logarithmic,
+		Linear,
+		Custom
+	}
+
+	public class AudioSource : Behaviour
+	{
+		private bool m_playing;
+		private float m_time;
+
+		public AudioClip clip { get; set; }
+		public float volume { get; set; } = 1.0f;
+		public float pitch { get; set; } = 1.0f;
+		public bool loop { get; set; }
+		public bool playOnAwake { get; set; } = true;
+		public float spatialBlend { get; set; }
+		public float minDistance { get; set; } = 1.0f;
+		public float maxDistance { get; set; } = 500.0f;
+		public AudioRolloffMode rolloffMode { get; set; }
+
+		public bool isPlaying
+		{
+			get { return m_playing; }
+		}
+
+		public void Play()
+		{
+			m_playing = clip != null;
+			m_time = 0.0f;
+		}
+
+		public void Stop()
+		{
+			m_playing = false;
+		}
+
+		public void Pause()
+		{
+			m_playing = false;
+		}
+
+		internal override void EngineUpdate(float deltaTime)
+		{
+			if (m_playing && !loop && (m_time += Time.unscaledDeltaTime) >= clip.length)
+			{
+				m_playing = false;
+			}
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string m_name;
+
+		public float normalizedTime { get; internal set; }
+
+		public bool IsName(string name)
+		{
+			return m_name == name;
+		}
+	}
+
+	// Remembers the state asked for; a state plays for one second of game time.
+	public class Animator : Behaviour
+	{
+		private string m_state;
+		private float m_time;
+
+		public void Play(string stateName)
+		{
+			m_state = stateName;
+			m_time = 0.0f;
+		}
+
+		public void CrossFade(string stateName, float transitionDuration)
+		{
+			Play(stateName);
+		}
+
+		public bool IsInTransition(int layerIndex)
+		{
+			return false;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo { m_name = m_state, normalizedTime = m_time };
+		}
+
+		internal override void EngineUpdate(float deltaTime)
+		{
+			m_time += deltaTime;
+		}
+	}
+
+	// Legacy animation component; clips are art and there are none.
+	public class Animation : Behaviour
+	{
+		public bool isPlaying
+		{
+			get { return false; }
+		}
+
+		public bool Play()
+		{
+			return false;
+		}
+
+		public void Rewind()
+		{
+		}
+	}
+
+	// Particles are rendering; a system is alive while it plays.
+	public class ParticleSystem : Component
+	{
+		private bool m_playing;
+
+		public bool IsAlive()
+		{
+			return m_playing;
+		}
+
+		public void Play(bool withChildren)
+		{
+			m_playing = true;
+		}
+
+		public void Stop()
+		{
+			m_playing = false;
+		}
+
+		public void Clear()
+		{
+		}
+	}
+
+	// Editor drawing: nothing is drawn here.
+	public static class Gizmos
+	{
+		public static Color color { get; set; }
+		public static Matrix4x4 matrix { get; set; }
+
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+		public static void DrawCube(Vector3 center, Vector3 size) { }
+	}
+
+	public class Canvas : Behaviour
+	{
+	}
+
+	public class CanvasGroup : Component
+	{
+		public float alpha { get; set; } = 1.0f;
+	}
+}

@@ -1,0 +1,167 @@
+// Stand-in for the Unity engine: raycasts against the enabled box and sphere colliders of active
+// objects, and rigidbodies with velocity, simple gravity and a floor at y = 0. No other physics.
+using System;
+
+namespace UnityEngine
+{
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+
+		// Distance along the ray to the collider, or infinity.
+		internal virtual float Intersect(Ray ray)
+		{
+			return float.PositiveInfinity;
+		}
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+
+		internal override float Intersect(Ray ray)
+		{
+			Vector3 origin = transform.InverseTransformPoint(ray.origin) - center;
+			Vector3 direction = transform.InverseTransformPoint(ray.origin + ray.direction) - center - origin;
+			float near = 0.0f, far = float.PositiveInfinity;
+			float[] o = { origin.x, origin.y, origin.z }, d = { direction.x, direction.y, direction.z }, h = { size.x / 2, size.y / 2, size.z / 2 };
+			for (int i = 0; i < 3; i++)
+			{
+				if (Math.Abs(d[i]) < 1e-8f)
+				{
+					if (Math.Abs(o[i]) > h[i])
+					{
+						return float.PositiveInfinity;
+					}
+					continue;
+				}
+				float t1 = (-h[i] - o[i]) / d[i], t2 = (h[i] - o[i]) / d[i];
+				near = Math.Max(near, Math.Min(t1, t2));
+				far = Math.Min(far, Math.Max(t1, t2));
+				if (near > far)
+				{
+					return float.PositiveInfinity;
+				}
+			}
+			return near;
+		}
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+
+		internal override float Intersect(Ray ray)
+		{
+			Vector3 scale = transform.lossyScale;
+			float r = radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
+			Vector3 m = ray.origin - transform.TransformPoint(center);
+			float b = Vector3.Dot(m, ray.direction), c = m.sqrMagnitude - r * r;
+			if (c > 0 && b > 0)
+			{
+				return float.PositiveInfinity;
+			}
+			float discriminant = b * b - c;
+			return discriminant < 0 ? float.PositiveInfinity : Math.Max(0.0f, -b - (float)Math.Sqrt(discriminant));
+		}
+	}
+
+	public struct RaycastHit
+	{
+		public Collider collider { get; internal set; }
+		public Vector3 point { get; internal set; }
+		public float distance { get; internal set; }
+	}
+
+	public static class Physics
+	{
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			hitInfo = new RaycastHit { distance = float.PositiveInfinity };
+			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+			{
+				if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0)
+				{
+					continue;
+				}
+				float distance = collider.Intersect(ray);
+				if (distance <= maxDistance && distance < hitInfo.distance)
+				{
+					hitInfo = new RaycastHit { collider = collider, point = ray.GetPoint(distance), distance = distance };
+				}
+			}
+			return hitInfo.collider != null;
+		}
+	}
+
+	public enum ForceMode
+	{
+		Force,
+		Acceleration,
+		Impulse,
+		VelocityChange
+	}
+
+	public class Collision
+	{
+		public Vector3 relativeVelocity { get; internal set; }
+	}
+
+	public class Rigidbody : Component
+	{
+		private const float GRAVITY = -9.81f;
+		private const float FLOOR_FRICTION = 5.0f;
+
+		public Vector3 velocity { get; set; }
+		public bool isKinematic { get; set; }
+		public bool useGravity { get; set; } = true;
+
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			velocity += force;
+		}
+
+		public void AddRelativeForce(Vector3 force, ForceMode mode)
+		{
+			velocity += transform.rotation * force;
+		}
+
+		// Spin is not simulated.
+		public void AddRelativeTorque(Vector3 torque, ForceMode mode)
+		{
+		}
+
+		internal override void EngineUpdate(float deltaTime)
+		{
+			if (isKinematic)
+			{
+				return;
+			}
+			if (useGravity)
+			{
+				velocity += new Vector3(0, GRAVITY * deltaTime, 0);
+			}
+			Vector3 position = transform.position + velocity * deltaTime;
+			if (position.y < 0.0f)
+			{
+				Vector3 impact = velocity;
+				position.y = 0.0f;
+				velocity = new Vector3(velocity.x, 0.0f, velocity.z);
+				if (impact.y < 0.0f)
+				{
+					foreach (MonoBehaviour b in GetComponents<MonoBehaviour>())
+					{
+						Engine.Send(b, "OnCollisionEnter", new Collision { relativeVelocity = impact });
+					}
+				}
+			}
+			if (position.y <= 0.0f)
+			{
+				velocity *= Math.Max(0.0f, 1.0f - FLOOR_FRICTION * deltaTime);
+			}
+			transform.position = position;
+		}
+	}
+}

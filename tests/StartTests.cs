@@ -1,0 +1,70 @@
+using System.IO;
+using System.Text.RegularExpressions;
+using SimpleJSON;
+using Xunit;
+
+namespace Tests
+{
+	public class BootTests
+	{
+		[Fact]
+		public void NewPlayerBootsToTheIntroAndTheProfileIsReadBackNextTime()
+		{
+			using (GameRun run = new GameRun())
+			{
+				string first = run.Play("wait 6", "status");
+				Assert.Matches(new Regex("Profile: none at .*a new pet starts(.|\n)*Initializing RoomManager(.|\n)*Fader: fading out(.|\n)*Loading scene 'Intro'(.|\n)*Room 'Intro' loaded"), first);
+				Assert.Contains("room: Intro", first);
+				Assert.Contains("sessions 1, gate intro closed", first);
+
+				string second = run.Play("wait 6", "status");
+				Assert.Contains("Profile: loaded from", second);
+				Assert.Contains("sessions 2", second);
+			}
+		}
+	}
+
+	public class EvolutionFlowTests
+	{
+		[Fact]
+		public void PetWithTheNextLevelsXPEvolvesAndIsSaved()
+		{
+			using (GameRun run = new GameRun())
+			{
+				File.WriteAllText(run.profilePath, Profiles.Pet(xp: 100, introOpen: true));
+				string output = run.Play("wait 6");
+				Assert.Contains("Scene 'Evolution' couldn't be loaded", output);
+
+				JSONNode pet = JSONNode.Parse(File.ReadAllText(run.profilePath))["pet"];
+				Assert.Equal(1, pet["evolutionLevel"].AsInt);
+				Assert.Equal(0, pet["xp"].AsInt);
+			}
+		}
+	}
+
+	public class HubFlowTests
+	{
+		[Fact]
+		public void PetPastTheIntroWithoutEnoughXPGoesToTheHub()
+		{
+			using (GameRun run = new GameRun())
+			{
+				File.WriteAllText(run.profilePath, Profiles.Pet(xp: 99, introOpen: true));
+				string output = run.Play("wait 6", "status");
+				Assert.Contains("Scene 'Hub' couldn't be loaded", output);
+				Assert.DoesNotContain("Evolution", output);
+				Assert.Contains("room: none", output);
+			}
+		}
+	}
+
+	public static class Profiles
+	{
+		public static string Pet(int xp, bool introOpen)
+		{
+			return "{\"version\":\"1\",\"progressGates\":{\"intro\":\"" + (introOpen ? "true" : "false") + "\"},"
+				+ "\"pet\":{\"evolutionLevel\":\"0\",\"xp\":\"" + xp + "\",\"skin\":\"sand\",\"pattern\":\"spots\",\"patternColor\":\"red\","
+				+ "\"energy\":\"1\",\"happiness\":\"1\",\"health\":\"1\",\"hunger\":\"1\",\"weight\":\"0.5\"}}";
+		}
+	}
+}
