@@ -20,27 +20,34 @@ namespace Tests
 					// The next message is still appearing: the button can't be pressed yet.
 					commands.AddRange(new[] { "wait 1", "look ContinueButton", "wait 0.5", "status", "look" });
 				}
-				commands.AddRange(new[] { "wait 3", "status" });
+				commands.Add("wait 3");
 			}
+			commands.Add("status");
 
 			using (GameRun run = new GameRun())
 			{
 				string output = run.Play(commands.ToArray());
 
-				int last = -1;
-				for (int i = 0; i <= 8; i++)
+				// What follows each message, up to the next one.
+				int[] at = new int[10];
+				for (int i = 0; i < 9; i++)
 				{
-					int at = output.IndexOf(string.Format("IntroDisplay: INTRO_MESSAGE_{0:00}: ", i));
-					Assert.True(at > last, "message " + i + " after the one before");
-					last = at;
+					at[i] = output.IndexOf(string.Format("IntroDisplay: INTRO_MESSAGE_{0:00}: ", i));
+					Assert.True(i == 0 ? at[0] >= 0 : at[i] > at[i - 1], "message " + i + " comes after the one before");
 				}
-				string[] statuses = Regex.Split(output, "> status");
-				Assert.Contains("looking at: nothing", statuses[1]);
-				Assert.Matches("pet state: (HAPPY_ANIMATION|SITTING)", statuses[2]);
-				Assert.Matches("pet state: (YAWNING|ROAMING_MOVING|ROAMING_IDLE)", statuses[3]);
-				Assert.Matches("pet state: (MOVING_TO_PLAYER|HAPPY_ANIMATION|SITTING)", statuses[9]);
-				Assert.Contains("gate intro open", statuses[10]);
-				Assert.Contains("Scene 'Hub' couldn't be loaded", output);
+				at[9] = output.Length;
+				string[] after = new string[9];
+				for (int i = 0; i < 9; i++)
+				{
+					after[i] = output.Substring(at[i], at[i + 1] - at[i]);
+				}
+
+				Assert.Contains("looking at: nothing", after[1]);
+				Assert.Matches("heads for \\(0.0, 0.0, 2.5\\)(.|\n)*animation Happy2(.|\n)*animation Sitting", after[1]);
+				Assert.Contains("animation Yawning", after[2]);
+				Assert.True(Regex.Matches(string.Concat(after[2], after[3], after[4], after[5], after[6], after[7]), "IntroPet: heads for").Count >= 2, "the pet roams from point to point");
+				Assert.Matches("heads for \\(0.0, 0.0, 2.5\\)(.|\n)*animation Sitting(.|\n)*Scene 'Hub' couldn't be loaded", after[8]);
+				Assert.Contains("gate intro open", after[8]);
 
 				JSONNode profile = JSONNode.Parse(File.ReadAllText(run.profilePath));
 				Assert.True(profile["progressGates"]["intro"].AsBool);

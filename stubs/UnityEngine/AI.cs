@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.AI): an agent walks its transform straight toward its
-// destination at its speed; the nav mesh is the whole floor.
+// destination at its speed, and logs where it heads; the nav mesh is the whole floor.
 namespace UnityEngine.AI
 {
 	public class NavMeshAgent : Behaviour
@@ -21,6 +21,7 @@ namespace UnityEngine.AI
 			{
 				m_destination = value;
 				m_hasPath = true;
+				Debug.LogFormat("{0}: heads for {1}", transform.root.name, value);
 			}
 		}
 
@@ -29,24 +30,12 @@ namespace UnityEngine.AI
 			get { return m_hasPath; }
 		}
 
-		public bool pathPending
-		{
-			get { return false; }
-		}
-
 		public float remainingDistance
 		{
 			get { return m_hasPath ? Vector3.Distance(transform.position, m_destination) : 0.0f; }
 		}
 
-		public bool Warp(Vector3 newPosition)
-		{
-			transform.position = newPosition;
-			m_hasPath = false;
-			velocity = Vector3.zero;
-			return true;
-		}
-
+		// Walks into the stopping distance, then stops; the path ends where the destination is reached.
 		internal override void EngineUpdate(float deltaTime)
 		{
 			if (!m_hasPath || isStopped)
@@ -56,13 +45,12 @@ namespace UnityEngine.AI
 			float remaining = remainingDistance;
 			if (remaining <= stoppingDistance)
 			{
-				m_hasPath = remaining > 0.0f && stoppingDistance > 0.0f;
 				velocity = Vector3.zero;
+				m_hasPath = remaining > 0.001f;
 				return;
 			}
 			Vector3 direction = (m_destination - transform.position) / remaining;
-			float step = System.Math.Min(speed * deltaTime, remaining - stoppingDistance);
-			transform.position += direction * step;
+			transform.position += direction * System.Math.Min(speed * deltaTime, remaining);
 			velocity = direction * speed;
 			if (direction.x != 0.0f || direction.z != 0.0f)
 			{

@@ -305,7 +305,7 @@ namespace UnityEngine
 		}
 	}
 
-	// Remembers the state asked for; a state plays for one second of game time.
+	// Remembers the state asked for, and logs a change of state; a state plays for one second of game time.
 	public class Animator : Behaviour
 	{
 		private string m_state;
@@ -313,6 +313,10 @@ namespace UnityEngine
 
 		public void Play(string stateName)
 		{
+			if (stateName != m_state)
+			{
+				Debug.LogFormat("{0}: animation {1}", transform.root.name, stateName);
+			}
 			m_state = stateName;
 			m_time = 0.0f;
 		}

@@ -14,11 +14,6 @@ namespace UnityEngine
 			this.y = y;
 		}
 
-		public static Vector2 zero
-		{
-			get { return new Vector2(0, 0); }
-		}
-
 		public override string ToString()
 		{
 			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
@@ -100,21 +95,9 @@ namespace UnityEngine
 			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		}
 
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
 		{
 			return a + (b - a) * t;
-		}
-
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 delta = target - current;
-			float distance = delta.magnitude;
-			return distance <= maxDistanceDelta || distance < 1e-6f ? target : current + delta / distance * maxDistanceDelta;
 		}
 
 		public override string ToString()
@@ -202,12 +185,6 @@ namespace UnityEngine
 		public static float Dot(Quaternion a, Quaternion b)
 		{
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		}
-
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float dot = Math.Min(Math.Abs(Dot(a, b)), 1.0f);
-			return dot > 0.999999f ? 0.0f : (float)Math.Acos(dot) * 2.0f * Mathf.Rad2Deg;
 		}
 
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -298,24 +275,14 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0.0f, 1.0f); }
-		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static float Abs(float f) { return Math.Abs(f); }
-		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0.0f, length); }
-		public static float PingPong(float t, float length) { t = Repeat(t, length * 2.0f); return length - Math.Abs(t - length); }
-		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-45f * 8); }
+		public static float PingPong(float t, float length) { t -= (float)Math.Floor(t / (length * 2.0f)) * length * 2.0f; return length - Math.Abs(t - length); }
 	}
 
 	public struct Color
@@ -334,16 +301,10 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
 		public static Color cyan { get { return new Color(0, 1, 1, 1); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
 		public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
 		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 		public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
-
-		public static Color Lerp(Color x, Color y, float t)
-		{
-			return x + (y - x) * Mathf.Clamp01(t);
-		}
 
 		public static implicit operator Color(Color32 c)
 		{
@@ -411,7 +372,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		private static System.Random s_random = new System.Random();
+		private static readonly System.Random s_random = new System.Random();
 
 		public static float value
 		{
@@ -429,9 +390,5 @@ namespace UnityEngine
 			return max <= min ? min : s_random.Next(min, max);
 		}
 
-		public static void InitState(int seed)
-		{
-			s_random = new System.Random(seed);
-		}
 	}
 }

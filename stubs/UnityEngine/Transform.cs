@@ -94,16 +94,6 @@ namespace UnityEngine
 			get { return rotation * Vector3.forward; }
 		}
 
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
-		}
-
 		public Matrix4x4 localToWorldMatrix
 		{
 			get { return Matrix4x4.TRS(position, rotation, lossyScale); }
@@ -119,20 +109,6 @@ namespace UnityEngine
 			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
 			Vector3 scale = lossyScale;
 			return new Vector3(local.x / scale.x, local.y / scale.y, local.z / scale.z);
-		}
-
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			Vector3 direction = worldPosition - position;
-			if (direction.sqrMagnitude > 0.0f)
-			{
-				rotation = Quaternion.LookRotation(direction);
-			}
 		}
 
 		// Finds a direct child by name; a path "a/b" descends.

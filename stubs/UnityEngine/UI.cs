@@ -6,8 +6,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
 	public class UnityEvent
 	{
 		private readonly List<UnityAction> m_listeners = new List<UnityAction>();
@@ -15,14 +13,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			m_listeners.Add(call);
-		}
-
-		public void Invoke()
-		{
-			foreach (UnityAction call in m_listeners.ToArray())
-			{
-				call();
-			}
 		}
 	}
 }
