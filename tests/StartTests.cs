@@ -13,7 +13,7 @@ namespace Tests
 			using (GameRun run = new GameRun())
 			{
 				string first = run.Play("wait 6", "status");
-				Assert.Matches(new Regex("Profile: none at .*a new pet starts(.|\n)*Initializing RoomManager(.|\n)*Fader: fading out(.|\n)*Loading scene 'Intro'(.|\n)*Room 'Intro' loaded"), first);
+				Assert.Matches(new Regex("Resources: XML/Config.xml\n(.|\n)*Profile: none at .*a new pet starts(.|\n)*Initializing RoomManager(.|\n)*Fader: fading out(.|\n)*Loading scene 'Intro'(.|\n)*Room 'Intro' loaded"), first);
 				Assert.Contains("room: Intro", first);
 				Assert.Contains("sessions 1, gate intro closed", first);
 

@@ -131,8 +131,8 @@ namespace UnityEngine
 		}
 	}
 
-	// Loads text assets from the Resources folder beside the game, prefabs the host registered,
-	// and blank placeholders for art.
+	// Loads text assets from the Resources folder beside the game (and logs them), prefabs the host
+	// registered, and blank placeholders for art.
 	public static class Resources
 	{
 		private static readonly string[] TEXT_EXTENSIONS = { ".xml", ".txt", ".json", ".bytes" };
@@ -149,6 +149,7 @@ namespace UnityEngine
 				string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + extension);
 				if (File.Exists(file))
 				{
+					Debug.LogFormat("Resources: {0}{1}", path, extension);
 					return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
 				}
 			}
