@@ -24,7 +24,7 @@ public class Profile {
     }
   }
 
-  public Profile() {
+  private Profile() {
     meta          = new ProfileMeta();
     pet           = new ProfilePet();
     progressGates = new ProfileProgressGates();
