@@ -70,6 +70,7 @@ namespace Host
 			Stopwatch clock = Stopwatch.StartNew();
 			for (int i = 1; i <= frames; i++)
 			{
+				Aim();
 				Engine.Frame();
 				int ahead = (int)(i * Engine.FRAME_DURATION * 1000 - clock.ElapsedMilliseconds);
 				if (ahead > 0)
@@ -79,13 +80,16 @@ namespace Host
 			}
 		}
 
+		// What the head follows, as a player keeps their eyes on a moving object.
+		private static GameObject s_lookTarget;
+
 		// Turns the head toward the object, or back to the horizon ahead.
 		private static void Look(string name)
 		{
-			Transform head = VRInputController.instance.transform;
+			s_lookTarget = null;
 			if (name == null)
 			{
-				head.localRotation = Quaternion.identity;
+				VRInputController.instance.transform.localRotation = Quaternion.identity;
 				return;
 			}
 			GameObject target = GameObject.Find(name);
@@ -94,7 +98,30 @@ namespace Host
 				Console.WriteLine("nothing called '" + name + "' to look at");
 				return;
 			}
-			head.rotation = Quaternion.LookRotation(target.transform.position - head.position);
+			s_lookTarget = target;
+			Aim();
+		}
+
+		// The centre of the target's collider, as the gaze would rest on it; its position if it has none.
+		private static void Aim()
+		{
+			if (s_lookTarget == null)
+			{
+				return;
+			}
+			Transform head = VRInputController.instance.transform;
+			Vector3 point = s_lookTarget.transform.position;
+			BoxCollider box = s_lookTarget.GetComponent<BoxCollider>();
+			SphereCollider sphere = s_lookTarget.GetComponent<SphereCollider>();
+			if (box != null)
+			{
+				point = s_lookTarget.transform.TransformPoint(box.center);
+			}
+			else if (sphere != null)
+			{
+				point = s_lookTarget.transform.TransformPoint(sphere.center);
+			}
+			head.rotation = Quaternion.LookRotation(point - head.position);
 		}
 
 		private static void Status()
@@ -113,6 +140,28 @@ namespace Host
 			{
 				Console.WriteLine("pet state: " + State(introPet) + " at " + introPet.transform.position);
 			}
+			HubPet hubPet = UnityEngine.Object.FindObjectOfType<HubPet>();
+			if (hubPet != null)
+			{
+				object state = Field(Field(hubPet, "m_stateMachine"), "m_current");
+				object subState = (state != null) ? Field(state, "m_state") : null;
+				Console.WriteLine("pet state: " + (state != null ? ((HubPetState)state).id : "none") + (subState != null ? " (" + subState + ")" : string.Empty) + " at " + hubPet.transform.position);
+			}
+			if (Avatar.instance != null)
+			{
+				Toy toy = (Toy)Field(Avatar.instance, "m_toy");
+				Console.WriteLine("avatar at " + Avatar.instance.transform.position + (toy != null ? ", holding " + toy.name : string.Empty));
+			}
+			FoodBowl bowl = UnityEngine.Object.FindObjectOfType<FoodBowl>();
+			if (bowl != null)
+			{
+				Console.WriteLine("bowl: " + (bowl.foodItem != null ? bowl.foodItem.properties.id : "empty"));
+			}
+			FoodSelectionMachine foodMachine = UnityEngine.Object.FindObjectOfType<FoodSelectionMachine>();
+			if (foodMachine != null)
+			{
+				Console.WriteLine("food machine: " + foodMachine.currentItemID + ", stock " + profile.foodItems.GetCount(foodMachine.currentItemID));
+			}
 			GazeTarget target = VRInputController.instance.currentTarget;
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
 				"looking at: {0}", target != null ? target.name + string.Format(CultureInfo.InvariantCulture, " (selection {0:F2})", VRInputController.instance.selectionProgress) : "nothing"));
@@ -121,7 +170,20 @@ namespace Host
 		// The private state of a scene object, as Unity's inspector shows it.
 		private static object State(MonoBehaviour behaviour)
 		{
-			return behaviour.GetType().GetField("m_state", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(behaviour);
+			return Field(behaviour, "m_state");
+		}
+
+		private static object Field(object target, string name)
+		{
+			for (Type type = target.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					return field.GetValue(target);
+				}
+			}
+			return null;
 		}
 
 		private static void Quit()

@@ -14,6 +14,32 @@ namespace Host
 		{
 			Engine.RegisterScene("Boot", Boot);
 			Engine.RegisterScene("Intro", Intro);
+			Engine.RegisterScene("Hub", Hub);
+
+			foreach (string toy in new[] { "Ball", "Bone" })
+			{
+				string name = toy;
+				Engine.RegisterPrefab("Prefabs/Toys/" + name, () =>
+				{
+					GameObject go = new GameObject(name);
+					go.layer = LayerMask.NameToLayer("Toy");
+					go.AddComponent<Rigidbody>();
+					go.AddComponent<SphereCollider>().radius = 0.12f;
+					go.AddComponent<Toy>();
+					return go;
+				});
+			}
+
+			foreach (string food in new[] { "Kibble", "Fish", "Steak", "Carrot", "Cake", "EnergyBar" })
+			{
+				string name = food;
+				Engine.RegisterPrefab("Prefabs/FoodItems/" + name, () =>
+				{
+					GameObject go = new GameObject(name);
+					go.AddComponent<FoodItem>();
+					return go;
+				});
+			}
 
 			for (int i = 0; i < PET_BONES.Length; i++)
 			{
@@ -41,6 +67,8 @@ namespace Host
 			Create("VisualEffectManager", game).AddComponent<VisualEffectManager>();
 			Create("PetVisualManager", game).AddComponent<PetVisualManager>();
 			Create("PetAudioManager", game).AddComponent<PetAudioManager>();
+			Create("ToyManager", game).AddComponent<ToyManager>();
+			Create("FoodItemManager", game).AddComponent<FoodItemManager>();
 
 			GameObject avatar = Create("Avatar");
 			avatar.AddComponent<Avatar>();
@@ -77,13 +105,7 @@ namespace Host
 
 			GameObject machine = Create("IntroMachine", null, new Vector3(0.6f, 0, 1.0f));
 			machine.AddComponent<IntroMachine>();
-			GameObject button = Create("ContinueButton", machine, new Vector3(0, 1.1f, 0));
-			PhysicalButton physicalButton = button.AddComponent<PhysicalButton>();
-			Engine.SetField(physicalButton, "m_normalMaterial", new Material());
-			Engine.SetField(physicalButton, "m_selectedMaterial", new Material());
-			Engine.SetField(physicalButton, "m_disabledMaterial", new Material());
-			Engine.SetField(physicalButton, "m_soundEffectID", "button-press");
-			button.AddComponent<BoxCollider>().size = new Vector3(0.15f, 0.15f, 0.15f);
+			Button("ContinueButton", machine, new Vector3(0, 1.1f, 0));
 
 			GameObject display = Create("IntroDisplay", null, new Vector3(0, 1.8f, 3.0f));
 			display.AddComponent<Canvas>();
@@ -96,6 +118,78 @@ namespace Host
 			{
 				Create("PointOfInterest", null, point).tag = "PointOfInterest";
 			}
+		}
+
+		private static void Hub()
+		{
+			Create("HubRoom").AddComponent<HubRoom>();
+
+			GameObject pet = Create("HubPet", null, new Vector3(0, 0, 4));
+			pet.layer = LayerMask.NameToLayer("Pet");
+			pet.AddComponent<UnityEngine.AI.NavMeshAgent>().radius = 0.4f;
+			BoxCollider petCollider = pet.AddComponent<BoxCollider>();
+			petCollider.center = new Vector3(0, 0.4f, 0);
+			petCollider.size = new Vector3(0.6f, 0.8f, 1.0f);
+			pet.AddComponent<HubPet>();
+			Create("HubPetFeedbackUI", pet, new Vector3(0, 1.2f, 0)).AddComponent<HubPetFeedbackUI>();
+
+			GameObject bed = Create("Bed", null, new Vector3(-3, 0, 5));
+			bed.layer = LayerMask.NameToLayer("Bed");
+			BoxCollider bedCollider = bed.AddComponent<BoxCollider>();
+			bedCollider.center = new Vector3(0, 0.15f, 0);
+			bedCollider.size = new Vector3(1.0f, 0.3f, 1.4f);
+			Create("InteractionLocator", bed);
+			bed.AddComponent<Bed>();
+
+			GameObject bowl = Create("FoodBowl", null, new Vector3(3, 0, 5));
+			Create("InteractionLocator", bowl, new Vector3(0, 0, -0.5f));
+			Create("AnimationStartLocator", bowl, new Vector3(0, 1.5f, 0));
+			bowl.AddComponent<FoodBowl>();
+
+			Teleporter("HubTeleporter", new Vector3(0, 0, 0));
+			Teleporter foodTeleporter = Teleporter("FoodTeleporter", new Vector3(3, 0, 2));
+
+			GameObject machine = Create("FoodSelectionMachine", null, new Vector3(4.2f, 0, 2.6f));
+			foreach (string name in new[] { "SelectButton", "NextButton", "PrevButton" })
+			{
+				Button(name, machine, new Vector3(name == "SelectButton" ? 0 : name == "NextButton" ? 0.25f : -0.25f, 1.1f, 0));
+			}
+			Engine.SetField(machine.AddComponent<FoodSelectionMachine>(), "m_teleporter", foodTeleporter);
+
+			GameObject rack = Create("ToyRack", null, new Vector3(-2, 0, 1));
+			for (int i = 0; i < 3; i++)
+			{
+				Create("Slot" + (i + 1), rack, new Vector3(0, 0.5f + 0.3f * i, 0)).AddComponent<Locator>();
+			}
+			// Out of the line of sight to the slots, so that a gaze at a slot never falls through to it.
+			GameObject rackTarget = Create("ToyRackTarget", rack, new Vector3(0, 1.6f, -1.2f));
+			rackTarget.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+			rackTarget.AddComponent<GazeTargetDispatcher>();
+			rack.AddComponent<ToyRack>();
+
+			foreach (Vector3 point in new[] { new Vector3(-3, 0, 7), new Vector3(3, 0, 8), new Vector3(0, 0, 9) })
+			{
+				Create("PointOfInterest", null, point).tag = "PointOfInterest";
+			}
+		}
+
+		private static Teleporter Teleporter(string name, Vector3 position)
+		{
+			GameObject go = Create(name, null, position);
+			go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.1f, 0.8f);
+			return go.AddComponent<Teleporter>();
+		}
+
+		private static PhysicalButton Button(string name, GameObject machine, Vector3 position)
+		{
+			GameObject button = Create(name, machine, position);
+			PhysicalButton physicalButton = button.AddComponent<PhysicalButton>();
+			Engine.SetField(physicalButton, "m_normalMaterial", new Material());
+			Engine.SetField(physicalButton, "m_selectedMaterial", new Material());
+			Engine.SetField(physicalButton, "m_disabledMaterial", new Material());
+			Engine.SetField(physicalButton, "m_soundEffectID", "button-press");
+			button.AddComponent<BoxCollider>().size = new Vector3(0.15f, 0.15f, 0.15f);
+			return physicalButton;
 		}
 
 		private static GameObject Create(string name, GameObject parent = null, Vector3 position = default(Vector3))

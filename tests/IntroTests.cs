@@ -46,7 +46,7 @@ namespace Tests
 				Assert.Matches("heads for \\(0.0, 0.0, 2.5\\)(.|\n)*animation Happy2(.|\n)*animation Sitting", after[1]);
 				Assert.Contains("animation Yawning", after[2]);
 				Assert.True(Regex.Matches(string.Concat(after[2], after[3], after[4], after[5], after[6], after[7]), "IntroPet: heads for").Count >= 2, "the pet roams from point to point");
-				Assert.Matches("heads for \\(0.0, 0.0, 2.5\\)(.|\n)*animation Sitting(.|\n)*Scene 'Hub' couldn't be loaded", after[8]);
+				Assert.Matches("heads for \\(0.0, 0.0, 2.5\\)(.|\n)*animation Sitting(.|\n)*Room 'Hub' loaded \\(reset\\)", after[8]);
 				Assert.Contains("gate intro open", after[8]);
 
 				JSONNode profile = JSONNode.Parse(File.ReadAllText(run.profilePath));

@@ -51,9 +51,9 @@ namespace Tests
 			{
 				File.WriteAllText(run.profilePath, Profiles.Pet(xp: 99, introOpen: true));
 				string output = run.Play("wait 6", "status");
-				Assert.Contains("Scene 'Hub' couldn't be loaded", output);
+				Assert.Contains("Room 'Hub' loaded (reset)", output);
 				Assert.DoesNotContain("Evolution", output);
-				Assert.Contains("room: none", output);
+				Assert.Contains("room: Hub", output);
 			}
 		}
 	}

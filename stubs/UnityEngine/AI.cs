@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.AI): an agent walks its transform straight toward its
-// destination at its speed, and logs where it heads; the nav mesh is the whole floor.
+// destination at its speed, and logs where it heads; the nav mesh is the whole floor (y = 0), so
+// destinations and warps land on it. Obstacles only hold their size.
 namespace UnityEngine.AI
 {
 	public class NavMeshAgent : Behaviour
@@ -11,6 +12,7 @@ namespace UnityEngine.AI
 		public float angularSpeed { get; set; } = 120.0f;
 		public float acceleration { get; set; } = 8.0f;
 		public float stoppingDistance { get; set; }
+		public float radius { get; set; } = 0.5f;
 		public bool isStopped { get; set; }
 		public Vector3 velocity { get; set; }
 
@@ -19,10 +21,16 @@ namespace UnityEngine.AI
 			get { return m_destination; }
 			set
 			{
-				m_destination = value;
+				m_destination = new Vector3(value.x, 0.0f, value.z);
 				m_hasPath = true;
-				Debug.LogFormat("{0}: heads for {1}", transform.root.name, value);
+				Debug.LogFormat("{0}: heads for {1}", transform.root.name, m_destination);
 			}
+		}
+
+		// Paths are straight lines, found at once.
+		public bool pathPending
+		{
+			get { return false; }
 		}
 
 		public bool hasPath
@@ -35,11 +43,21 @@ namespace UnityEngine.AI
 			get { return m_hasPath ? Vector3.Distance(transform.position, m_destination) : 0.0f; }
 		}
 
+		// Moves the agent to the point on the floor under the position, dropping its path.
+		public bool Warp(Vector3 newPosition)
+		{
+			transform.position = new Vector3(newPosition.x, 0.0f, newPosition.z);
+			m_hasPath = false;
+			velocity = Vector3.zero;
+			return true;
+		}
+
 		// Walks into the stopping distance, then stops; the path ends where the destination is reached.
 		internal override void EngineUpdate(float deltaTime)
 		{
 			if (!m_hasPath || isStopped)
 			{
+				velocity = Vector3.zero;
 				return;
 			}
 			float remaining = remainingDistance;
@@ -59,6 +77,11 @@ namespace UnityEngine.AI
 		}
 	}
 
+	public class NavMeshObstacle : Behaviour
+	{
+		public float radius { get; set; } = 0.5f;
+	}
+
 	public struct NavMeshHit
 	{
 		public Vector3 position { get; set; }
@@ -66,6 +89,8 @@ namespace UnityEngine.AI
 
 	public static class NavMesh
 	{
+		public const int AllAreas = -1;
+
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
 			hit = new NavMeshHit { position = sourcePosition };

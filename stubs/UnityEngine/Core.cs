@@ -311,6 +311,12 @@ namespace UnityEngine
 	{
 		private string m_state;
 		private float m_time;
+		private System.Collections.Generic.Dictionary<string, bool> m_bools = new System.Collections.Generic.Dictionary<string, bool>();
+
+		public void SetBool(string name, bool value)
+		{
+			m_bools[name] = value;
+		}
 
 		public void Play(string stateName)
 		{

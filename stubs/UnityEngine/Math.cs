@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: vectors, quaternions, colours and the math helpers, with real math
 // (Unity's left-handed axes; Euler angles applied Z, then X, then Y).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -275,9 +276,13 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0.0f, 1.0f); }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
@@ -357,7 +362,27 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
+		// The project's layers (its tag manager is not in the sources): Unity's Default and the user
+		// layers that the scripts name.
+		private static readonly Dictionary<string, int> s_layers = new Dictionary<string, int>
+		{
+			{ "Default", 0 },
+			{ "Toy", 8 },
+			{ "Pet", 9 },
+			{ "Bed", 10 },
+			{ "DebugFood", 11 },
+			{ "DebugToy", 12 },
+			{ "DebugPet", 13 }
+		};
+
 		public int value { get; set; }
+
+		// -1 for a name that is not a layer, as Unity.
+		public static int NameToLayer(string layerName)
+		{
+			int layer;
+			return layerName != null && s_layers.TryGetValue(layerName, out layer) ? layer : -1;
+		}
 
 		public static implicit operator int(LayerMask mask)
 		{

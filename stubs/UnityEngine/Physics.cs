@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: raycasts against the enabled box and sphere colliders of active
-// objects, and rigidbodies with velocity, simple gravity and a floor at y = 0. No other physics.
+// Stand-in for the Unity engine: raycasts and sphere overlaps against the enabled box and sphere
+// colliders of active objects, and rigidbodies with velocity, simple gravity and a floor at y = 0.
+// No other physics.
 using System;
 
 namespace UnityEngine
@@ -10,6 +11,12 @@ namespace UnityEngine
 
 		// Distance along the ray to the collider, or infinity.
 		internal virtual float Intersect(Ray ray)
+		{
+			return float.PositiveInfinity;
+		}
+
+		// Distance from the point to the collider: 0 inside or on its surface, infinity if it has no shape.
+		internal virtual float DistanceTo(Vector3 point)
 		{
 			return float.PositiveInfinity;
 		}
@@ -46,6 +53,14 @@ namespace UnityEngine
 			}
 			return near;
 		}
+
+		internal override float DistanceTo(Vector3 point)
+		{
+			Vector3 local = transform.InverseTransformPoint(point) - center;
+			Vector3 half = size / 2;
+			Vector3 closest = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
+			return closest == local ? 0.0f : Vector3.Distance(transform.TransformPoint(closest + center), point);
+		}
 	}
 
 	public class SphereCollider : Collider
@@ -53,10 +68,19 @@ namespace UnityEngine
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 
+		// The radius in world units: scaled by the largest axis of the scale, as Unity.
+		private float worldRadius
+		{
+			get
+			{
+				Vector3 scale = transform.lossyScale;
+				return radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
+			}
+		}
+
 		internal override float Intersect(Ray ray)
 		{
-			Vector3 scale = transform.lossyScale;
-			float r = radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
+			float r = worldRadius;
 			Vector3 m = ray.origin - transform.TransformPoint(center);
 			float b = Vector3.Dot(m, ray.direction), c = m.sqrMagnitude - r * r;
 			if (c > 0 && b > 0)
@@ -65,6 +89,11 @@ namespace UnityEngine
 			}
 			float discriminant = b * b - c;
 			return discriminant < 0 ? float.PositiveInfinity : Math.Max(0.0f, -b - (float)Math.Sqrt(discriminant));
+		}
+
+		internal override float DistanceTo(Vector3 point)
+		{
+			return Math.Max(0.0f, Vector3.Distance(transform.TransformPoint(center), point) - worldRadius);
 		}
 	}
 
@@ -77,12 +106,13 @@ namespace UnityEngine
 
 	public static class Physics
 	{
+		// A collider that contains the ray's origin is not hit, as Unity.
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
 		{
 			hitInfo = new RaycastHit { distance = float.PositiveInfinity };
 			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
 			{
-				if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0)
+				if (!collider.enabled || (layerMask & (1 << collider.gameObject.layer)) == 0 || collider.DistanceTo(ray.origin) <= 0.0f)
 				{
 					continue;
 				}
@@ -93,6 +123,35 @@ namespace UnityEngine
 				}
 			}
 			return hitInfo.collider != null;
+		}
+
+		// Unlimited distance, all layers.
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
+		{
+			return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity, ~0);
+		}
+
+		// Fills results with the colliders within the radius of the position, up to its length; returns how many.
+		public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask)
+		{
+			int count = 0;
+			foreach (Collider collider in Object.FindObjectsOfType<Collider>())
+			{
+				if (count == results.Length)
+				{
+					break;
+				}
+				if (collider.enabled && (layerMask & (1 << collider.gameObject.layer)) != 0 && collider.DistanceTo(position) <= radius)
+				{
+					results[count++] = collider;
+				}
+			}
+			return count;
+		}
+
+		// Nothing collides here but rigidbodies with the floor.
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+		{
 		}
 	}
 

@@ -89,6 +89,12 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
+		// Turns by Euler angles in local space.
+		public void Rotate(float xAngle, float yAngle, float zAngle)
+		{
+			localRotation = localRotation * Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle));
+		}
+
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }

@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.UI, UnityEngine.Events): UI components hold their values;
-// nothing is drawn.
+// Stand-in for the Unity engine (UnityEngine.UI, UnityEngine.Events): UI components hold their values
+// and answer the pointer and submit events; nothing is drawn.
 using System.Collections.Generic;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
 {
@@ -13,6 +14,15 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			m_listeners.Add(call);
+		}
+
+		// Calls the listeners registered when it starts.
+		public void Invoke()
+		{
+			foreach (UnityAction call in m_listeners.ToArray())
+			{
+				call();
+			}
 		}
 	}
 }
@@ -34,18 +44,67 @@ namespace UnityEngine.UI
 		public float fillAmount { get; set; } = 1.0f;
 	}
 
-	public class Selectable : Behaviour
+	public class Selectable : Behaviour, IPointerEnterHandler, IPointerExitHandler
 	{
 		public bool interactable { get; set; } = true;
+
+		// Highlighting is visual and nothing is drawn, so entering and leaving change nothing here.
+		public virtual void OnPointerEnter(PointerEventData eventData)
+		{
+		}
+
+		public virtual void OnPointerExit(PointerEventData eventData)
+		{
+		}
+
+		internal bool IsPressable()
+		{
+			return isActiveAndEnabled && interactable;
+		}
 	}
 
-	public class Button : Selectable
+	public class Button : Selectable, ISubmitHandler
 	{
 		public Events.UnityEvent onClick { get; private set; } = new Events.UnityEvent();
+
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			if (IsPressable())
+			{
+				onClick.Invoke();
+			}
+		}
 
 		internal override void Cloned()
 		{
 			onClick = new Events.UnityEvent();
+		}
+	}
+
+	public class Toggle : Selectable, ISubmitHandler
+	{
+		public bool isOn { get; set; }
+
+		// Only the left button toggles, as Unity.
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (eventData.button == PointerEventData.InputButton.Left)
+			{
+				Flip();
+			}
+		}
+
+		public virtual void OnSubmit(BaseEventData eventData)
+		{
+			Flip();
+		}
+
+		private void Flip()
+		{
+			if (IsPressable())
+			{
+				isOn = !isOn;
+			}
 		}
 	}
 }

@@ -23,6 +23,23 @@ public class PetAnimation : MonoBehaviour
 		m_animator.CrossFade(stateName, transitionDuration);
 	}
 
+	public void Play(string stateName)
+	{
+		m_animator.Play(stateName);
+	}
+
+	public bool IsTransitioning(int layer = 0)
+	{
+		return m_animator.IsInTransition(layer);
+	}
+
+	// Whether that animation is the current one and has yet to finish.
+	public bool IsPlaying(string stateName, int layer = 0)
+	{
+		AnimatorStateInfo info = m_animator.GetCurrentAnimatorStateInfo(layer);
+		return info.IsName(stateName) && info.normalizedTime < 1.0f;
+	}
+
 	// Whether the current animation (or the named one) has yet to finish.
 	public bool IsPlayingOrTransitioning(string stateName = null)
 	{

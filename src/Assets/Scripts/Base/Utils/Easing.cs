@@ -3,6 +3,8 @@ using UnityEngine;
 public enum EasingType
 {
 	LINEAR,
+	IN_QUADRATIC,
+	IN_OUT_QUADRATIC,
 	IN_CUBIC,
 	OUT_CUBIC
 }
@@ -25,6 +27,22 @@ public static class Easing
 		return Quaternion.SlerpUnclamped(from, to, Evaluate(time, duration, type));
 	}
 
+	// The same, with the eased progress scaled by amount (1 for the whole way).
+	public static float Apply(float from, float to, float time, float duration, EasingType type, float amount)
+	{
+		return from + (to - from) * Evaluate(time, duration, type) * amount;
+	}
+
+	public static Vector3 Apply(Vector3 from, Vector3 to, float time, float duration, EasingType type, float amount)
+	{
+		return Vector3.LerpUnclamped(from, to, Evaluate(time, duration, type) * amount);
+	}
+
+	public static Quaternion Apply(Quaternion from, Quaternion to, float time, float duration, EasingType type, float amount)
+	{
+		return Quaternion.SlerpUnclamped(from, to, Evaluate(time, duration, type) * amount);
+	}
+
 	public static Color Apply(Color from, Color to, float time, float duration, EasingType type)
 	{
 		return from + (to - from) * Evaluate(time, duration, type);
@@ -37,6 +55,12 @@ public static class Easing
 
 		switch (type)
 		{
+			case EasingType.IN_QUADRATIC:
+				return t * t;
+
+			case EasingType.IN_OUT_QUADRATIC:
+				return (t < 0.5f) ? 2.0f * t * t : 1.0f - 2.0f * (1.0f - t) * (1.0f - t);
+
 			case EasingType.IN_CUBIC:
 				return t * t * t;
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -42,7 +44,49 @@ public static class Utils
 
 	public static T GetRandomElement<T>(T[] array)
 	{
-		return array[Random.Range(0, array.Length)];
+		return array[UnityEngine.Random.Range(0, array.Length)];
+	}
+
+	// An element picked with a probability proportional to its weight.
+	public static T GetRandomElementByWeight<T>(T[] array, Func<T, float> weight)
+	{
+		float total = 0.0f;
+		foreach (T element in array)
+		{
+			total += weight(element);
+		}
+		float pick = UnityEngine.Random.value * total;
+		foreach (T element in array)
+		{
+			pick -= weight(element);
+			if (pick < 0.0f)
+			{
+				return element;
+			}
+		}
+		return array[array.Length - 1];
+	}
+
+	public static T GetRandomKeyByWeight<T>(Dictionary<T, float> weights)
+	{
+		KeyValuePair<T, float>[] pairs = new KeyValuePair<T, float>[weights.Count];
+		((ICollection<KeyValuePair<T, float>>)weights).CopyTo(pairs, 0);
+		return GetRandomElementByWeight(pairs, (pair) => pair.Value).Key;
+	}
+
+	// A point on the nav mesh in the ring between min and max around the center.
+	public static Vector3 FindRandomPointOnNavMesh(Vector3 center, float max, float min)
+	{
+		float angle = UnityEngine.Random.Range(0.0f, 2.0f * Mathf.PI);
+		float distance = UnityEngine.Random.Range(min, max);
+		Vector3 point = center + new Vector3((float)Math.Cos(angle), 0.0f, (float)Math.Sin(angle)) * distance;
+
+		UnityEngine.AI.NavMeshHit hit;
+		if (UnityEngine.AI.NavMesh.SamplePosition(point, out hit, max, UnityEngine.AI.NavMesh.AllAreas))
+		{
+			return hit.position;
+		}
+		return center;
 	}
 
 	// Lower case, letters and digits only: "Food-Item" and "fooditem" are the same.

@@ -32,7 +32,11 @@ public class Profile {
     battle        = new ProfileBattle();
     toys          = new ProfileToys();
     tutorials     = new ProfileTutorials();
-    m_entries = new ProfileEntry[] { meta, pet, progressGates, settings, battle, toys, tutorials };
+    hub           = new ProfileHub();
+    foodItems     = new ProfileFoodItems();
+    decorations   = new ProfileCollection("decorations");
+    attachments   = new ProfileCollection("attachments");
+    m_entries = new ProfileEntry[] { meta, pet, progressGates, settings, battle, toys, tutorials, hub, foodItems, decorations, attachments };
   }
 
   public ProfileMeta meta { get; private set; }
@@ -42,6 +46,10 @@ public class Profile {
   public ProfileBattle battle { get; private set; }
   public ProfileToys toys { get; private set; }
   public ProfileTutorials tutorials { get; private set; }
+  public ProfileHub hub { get; private set; }
+  public ProfileFoodItems foodItems { get; private set; }
+  public ProfileCollection decorations { get; private set; }
+  public ProfileCollection attachments { get; private set; }
 
   public string path {
     get {

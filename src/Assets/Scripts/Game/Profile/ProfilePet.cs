@@ -18,6 +18,11 @@ public class ProfilePet : ProfileEntry {
   public string skin { get; set; }
   public string pattern { get; set; }
   public string patternColor { get; set; }
+  public System.DateTime birthdate { get; set; }
+  public System.DateTime lastInteraction { get; set; }
+
+  // Worked out from the stats as the pet lives; not clamped.
+  public float power { get; set; }
 
   public float energy {
     get { return m_energy; }
@@ -65,6 +70,9 @@ public class ProfilePet : ProfileEntry {
     health = 1.0f;
     hunger = 1.0f;
     weight = 0.5f;
+    birthdate = System.DateTime.UtcNow;
+    lastInteraction = System.DateTime.UtcNow;
+    power = 0.0f;
   }
 
   public override void Load(JSONNode data, int version) {
@@ -78,6 +86,15 @@ public class ProfilePet : ProfileEntry {
     health = data["health"].AsFloat;
     hunger = data["hunger"].AsFloat;
     weight = data["weight"].AsFloat;
+    if(data["birthdate"] != null) {
+      birthdate = DecodeDateTime(data["birthdate"]);
+    }
+    if(data["lastInteraction"] != null) {
+      lastInteraction = DecodeDateTime(data["lastInteraction"]);
+    }
+    if(data["power"] != null) {
+      power = data["power"].AsFloat;
+    }
   }
 
   public override JSONNode Save(System.DateTime timestamp = default(System.DateTime)) {
@@ -92,6 +109,9 @@ public class ProfilePet : ProfileEntry {
     json.Add("health", new JSONData(health));
     json.Add("hunger", new JSONData(hunger));
     json.Add("weight", new JSONData(weight));
+    json.Add("birthdate", EncodeDateTime(birthdate));
+    json.Add("lastInteraction", EncodeDateTime(lastInteraction));
+    json.Add("power", new JSONData(power));
     return json;
   }
 }

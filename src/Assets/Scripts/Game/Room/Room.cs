@@ -21,11 +21,12 @@ public abstract class Room : MonoBehaviour {
 
     MusicManager.instance.Play(m_properties.musicTrackID);
 
-    OnLoad(param);
-
+    // The room's machines and displays set themselves up before the room moves the avatar onto a teleporter.
     if(OnLoaded != null) {
       OnLoaded(this);
     }
+
+    OnLoad(param);
   }
 
   public void Unload() {
