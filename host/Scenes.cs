@@ -149,7 +149,7 @@ namespace Host
 			Teleporter("HubTeleporter", new Vector3(0, 0, 0));
 			Teleporter foodTeleporter = Teleporter("FoodTeleporter", new Vector3(3, 0, 2));
 
-			GameObject machine = Create("FoodSelectionMachine", null, new Vector3(4.2f, 0, 2.6f));
+			GameObject machine = Create("FoodSelectionMachine", null, new Vector3(3, 0, 3.2f));
 			foreach (string name in new[] { "SelectButton", "NextButton", "PrevButton" })
 			{
 				Button(name, machine, new Vector3(name == "SelectButton" ? 0 : name == "NextButton" ? 0.25f : -0.25f, 1.1f, 0));

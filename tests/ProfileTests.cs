@@ -71,6 +71,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FoodStockNeverGoesBelowNoneAndAProfileWithoutTheHubKeepsItsResetValues()
+		{
+			Directory.CreateDirectory(m_folder);
+			string saved = Profiles.Pet(xp: 5, introOpen: true);
+			File.WriteAllText(Profile.instance.path, saved.Substring(0, saved.Length - 1) + ",\"foodItems\":{\"fish\":\"2\"}}");
+			Profile profile = Profile.instance;
+			profile.Load();
+			Assert.Equal(5, profile.pet.xp);
+			Assert.Equal("", profile.hub.teleporterID);
+			Assert.True((DateTime.UtcNow - profile.pet.birthdate).TotalMinutes < 1);
+
+			Assert.Equal(2, profile.foodItems.GetCount("fish"));
+			Assert.Equal(0, profile.foodItems.GetCount("cake"));
+			profile.foodItems.Consume("fish", 3);
+			profile.foodItems.Add("cake", 1);
+			profile.Save();
+			profile.Load();
+			Assert.Equal(0, profile.foodItems.GetCount("fish"));
+			Assert.Equal(1, profile.foodItems.GetCount("cake"));
+		}
+
+		[Fact]
 		public void UnreadableProfileStartsANewPetAndStatsStayInRange()
 		{
 			Directory.CreateDirectory(m_folder);
