@@ -105,12 +105,12 @@ namespace Tests
 	public class HubToyTests
 	{
 		[Fact]
-		public void GrabbedToyIsThrownFetchedAndPutBackOnTheRack()
+		public void GrabbedToyIsThrownFetchedPlayedWithAndPutBackOnTheRack()
 		{
 			using (GameRun run = HubProfiles.Start(HubProfiles.Pet(0.9f, 0.5f, 0.9f, 0.9f, 0.5f)))
 			{
 				string output = run.Play("wait 8", "look Ball", "wait 1.1", "look", "wait 4", "status",
-					"press", "wait 14", "status", "look ToyRackTarget", "wait 1.5", "look");
+					"press", "wait 14", "status", "wait 25", "look ToyRackTarget", "wait 1.5", "look");
 
 				string holding = HubProfiles.After(output, "status");
 				Assert.Contains("holding Ball", holding);
@@ -121,6 +121,9 @@ namespace Tests
 				string after = HubProfiles.After(output, "status", 2);
 				Assert.Contains("energy 0.88, happiness 0.60, health 0.90, hunger 0.90, weight 0.49", after);
 				Assert.DoesNotContain("holding", after);
+
+				// Bored of following, the roaming pet finds the loose ball and plays with it on its own.
+				Assert.Matches("state roaming(.|\n)*state playing\nHubPet: animation Grabbing", HubProfiles.After(output, "wait 25"));
 
 				JSONNode ball = JSONNode.Parse(File.ReadAllText(run.profilePath))["toys"]["ball"];
 				Assert.Equal(0, ball["rackSlot"].AsInt);
