@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -160,7 +161,41 @@ namespace Host
 			FoodSelectionMachine foodMachine = UnityEngine.Object.FindObjectOfType<FoodSelectionMachine>();
 			if (foodMachine != null)
 			{
-				Console.WriteLine("food machine: " + foodMachine.currentItemID + ", stock " + profile.foodItems.GetCount(foodMachine.currentItemID));
+				Console.WriteLine("food machine: " + foodMachine.currentItemID + ", stock " + profile.foodItems.GetCount(foodMachine.currentItemID)
+					+ ", select " + (((PhysicalButton)Field(foodMachine, "m_selectButton")).isEnabled ? "enabled" : "disabled"));
+			}
+			HubFoodItemSelectionDisplay foodDisplay = UnityEngine.Object.FindObjectOfType<HubFoodItemSelectionDisplay>();
+			if (foodDisplay != null && Shown(foodDisplay, "AnimatingContainer"))
+			{
+				string counters = string.Empty;
+				foreach (HubFoodItemSelectionDisplayElement element in UnityEngine.Object.FindObjectsOfType<HubFoodItemSelectionDisplayElement>())
+				{
+					counters += " " + element.transform.Find("CounterText").GetComponent<Text>().text + (Shown(element, "FrameSelected") ? "*" : string.Empty);
+				}
+				Console.WriteLine("food screen: " + (Shown(foodDisplay, "InstructionsContainer") ? "instructions"
+					: foodDisplay.transform.Find("AnimatingContainer/DetailsContainer/ItemTitle").GetComponent<Text>().text + ", counters" + counters));
+			}
+			StatsMachine statsMachine = UnityEngine.Object.FindObjectOfType<StatsMachine>();
+			if (statsMachine != null && Field(statsMachine, "m_tubes") != null)
+			{
+				string tubes = string.Empty;
+				foreach (object tube in (Array)Field(statsMachine, "m_tubes"))
+				{
+					tubes += string.Format(CultureInfo.InvariantCulture, " {0:F2}", tube.GetType().GetField("displayedValue").GetValue(tube));
+				}
+				HubStatsDisplay statsDisplay = UnityEngine.Object.FindObjectOfType<HubStatsDisplay>();
+				Console.WriteLine("stats tubes:" + tubes + ", screen " + (statsDisplay != null && Shown(statsDisplay, "AnimatingContainer") ? "lit" : "dark"));
+			}
+			HubGameTipsDisplay tipsDisplay = UnityEngine.Object.FindObjectOfType<HubGameTipsDisplay>();
+			if (tipsDisplay != null && Shown(tipsDisplay, "AnimatingContainer"))
+			{
+				Console.WriteLine("tips screen: " + (Shown(tipsDisplay, "InstructionsContainer") ? "instructions"
+					: tipsDisplay.transform.Find("AnimatingContainer/ActiveContainer/GameTipText").GetComponent<Text>().text));
+			}
+			IdleMessage idleMessage = UnityEngine.Object.FindObjectOfType<IdleMessage>();
+			if (idleMessage != null && Shown(idleMessage, "Container"))
+			{
+				Console.WriteLine("idle message: " + idleMessage.transform.Find("Container/Text").GetComponent<Text>().text);
 			}
 			GazeTarget target = VRInputController.instance.currentTarget;
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
@@ -171,6 +206,13 @@ namespace Host
 		private static object State(MonoBehaviour behaviour)
 		{
 			return Field(behaviour, "m_state");
+		}
+
+		// Whether the descendant of that name is active, as a player would see it shown.
+		private static bool Shown(Component root, string name)
+		{
+			Transform t = Utils.FindTransform(root.transform, name);
+			return t != null && t.gameObject.activeInHierarchy;
 		}
 
 		private static object Field(object target, string name)

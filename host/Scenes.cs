@@ -30,6 +30,16 @@ namespace Host
 				});
 			}
 
+			Engine.RegisterPrefab("Prefabs/UI/FoodItemSelectionElement", () =>
+			{
+				GameObject element = new GameObject("FoodItemSelectionElement", typeof(RectTransform));
+				Create("FrameNormal", element).AddComponent<Image>();
+				Create("FrameSelected", element).AddComponent<Image>();
+				Create("Icon", element).AddComponent<RawImage>();
+				Create("CounterText", element).AddComponent<Text>();
+				return element;
+			});
+
 			foreach (string food in new[] { "Kibble", "Fish", "Steak", "Carrot", "Cake", "EnergyBar" })
 			{
 				string name = food;
@@ -75,6 +85,12 @@ namespace Host
 			Create("ToyLocator", avatar, new Vector3(0.2f, 1.3f, 0.4f));
 			Create("InteractionLocator", avatar);
 			Create("ControllerLocator", avatar, new Vector3(0.2f, 1.2f, 0.2f));
+
+			GameObject idleMessage = Create("IdleMessage", avatar);
+			idleMessage.AddComponent<IdleMessage>();
+			GameObject idleContainer = Create("Container", idleMessage);
+			idleContainer.AddComponent<CanvasGroup>();
+			Create("Text", idleContainer).AddComponent<Text>();
 
 			GameObject head = Create("Camera", avatar, new Vector3(0, 1.6f, 0));
 			head.tag = "MainCamera";
@@ -156,6 +172,45 @@ namespace Host
 			}
 			Engine.SetField(machine.AddComponent<FoodSelectionMachine>(), "m_teleporter", foodTeleporter);
 
+			GameObject foodDisplay = Create("HubFoodItemSelectionDisplay", null, new Vector3(3.8f, 1.6f, 3.2f));
+			GameObject foodAnimating = Create("AnimatingContainer", foodDisplay);
+			Create("InstructionsContainer", foodAnimating);
+			GameObject elements = Create("ElementsContainer", foodAnimating);
+			Create("ElementsGrid", elements, default(Vector3), typeof(RectTransform));
+			GameObject details = Create("DetailsContainer", foodAnimating);
+			Create("ItemTitle", details).AddComponent<Text>();
+			Create("ItemDescription", details).AddComponent<Text>();
+			foreach (string stat in new[] { "Energy", "Happiness", "Hunger", "Health", "Weight" })
+			{
+				Create(stat + "BarPositive", details, default(Vector3), typeof(RectTransform));
+				Create(stat + "BarNegative", details, default(Vector3), typeof(RectTransform));
+			}
+			Engine.SetField(foodDisplay.AddComponent<HubFoodItemSelectionDisplay>(), "m_teleporter", foodTeleporter);
+
+			// The stats machine before its display, so that leaving opens its gate before the display looks at it.
+			Teleporter statsTeleporter = Teleporter("StatsTeleporter", new Vector3(-4, 0, -1));
+			GameObject stats = Create("StatsMachine", null, new Vector3(-5.2f, 0, -1));
+			for (int i = 1; i <= 5; i++)
+			{
+				Create("Liquid_0" + i + "_Low", stats, new Vector3(0, 1.5f, -0.6f + 0.3f * (i - 1)));
+			}
+			Create("Marker_01_Low", stats, new Vector3(0, 1.5f, 0.9f));
+			Create("Marker_02_Low", stats, new Vector3(0, 1.5f, 0.9f));
+			Engine.SetField(stats.AddComponent<StatsMachine>(), "m_teleporter", statsTeleporter);
+			GameObject statsDisplay = Create("HubStatsDisplay", null, new Vector3(-5.2f, 2.2f, -1));
+			Create("AnimatingContainer", statsDisplay);
+			Engine.SetField(statsDisplay.AddComponent<HubStatsDisplay>(), "m_teleporter", statsTeleporter);
+
+			Teleporter tipsTeleporter = Teleporter("GameTipsTeleporter", new Vector3(1.5f, 0, -2));
+			GameObject tips = Create("GameTipsMachine", null, new Vector3(1.5f, 0, -3.2f));
+			Button("TipButton", tips, new Vector3(0, 1.1f, 0));
+			Engine.SetField(tips.AddComponent<GameTipsMachine>(), "m_teleporter", tipsTeleporter);
+			GameObject tipsDisplay = Create("HubGameTipsDisplay", null, new Vector3(1.5f, 1.8f, -3.4f));
+			GameObject tipsAnimating = Create("AnimatingContainer", tipsDisplay);
+			Create("InstructionsContainer", tipsAnimating);
+			Create("GameTipText", Create("ActiveContainer", tipsAnimating)).AddComponent<Text>();
+			Engine.SetField(tipsDisplay.AddComponent<HubGameTipsDisplay>(), "m_teleporter", tipsTeleporter);
+
 			GameObject rack = Create("ToyRack", null, new Vector3(-2, 0, 1));
 			for (int i = 0; i < 3; i++)
 			{
@@ -192,9 +247,9 @@ namespace Host
 			return physicalButton;
 		}
 
-		private static GameObject Create(string name, GameObject parent = null, Vector3 position = default(Vector3))
+		private static GameObject Create(string name, GameObject parent = null, Vector3 position = default(Vector3), params Type[] components)
 		{
-			GameObject go = new GameObject(name);
+			GameObject go = new GameObject(name, components);
 			if (parent != null)
 			{
 				go.transform.SetParent(parent.transform, false);

@@ -283,6 +283,26 @@ namespace UnityEngine
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8); }
+
+		// Moves toward the target as a critically damped spring that settles in about smoothTime, over this frame's Time.deltaTime.
+		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
+		{
+			float omega = 2.0f / Max(0.0001f, smoothTime);
+			float x = omega * Time.deltaTime;
+			float decay = 1.0f / (1.0f + x + 0.48f * x * x + 0.235f * x * x * x);
+			float change = current - target;
+			float temp = (currentVelocity + omega * change) * Time.deltaTime;
+			currentVelocity = (currentVelocity - omega * temp) * decay;
+			float result = target + (change + temp) * decay;
+			if ((target - current > 0.0f) == (result > target))
+			{
+				currentVelocity = 0.0f;
+				return target;
+			}
+			return result;
+		}
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }

@@ -77,6 +77,18 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 
+		public static Object FindObjectOfType(Type type)
+		{
+			foreach (Object o in FindObjectsOfType<Object>())
+			{
+				if (type.IsInstanceOfType(o))
+				{
+					return o;
+				}
+			}
+			return null;
+		}
+
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			return Engine.FindObjects<T>();
@@ -104,12 +116,24 @@ namespace UnityEngine
 		{
 		}
 
-		public GameObject(string name)
+		public GameObject(string name) : this(name, new Type[0])
+		{
+		}
+
+		// With a RectTransform among the components, the object is laid out by the UI from the start.
+		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
 			tag = "Untagged";
-			Attach(new Transform());
+			Attach(Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform());
 			Engine.Register(this);
+			foreach (Type type in components)
+			{
+				if (type != typeof(RectTransform))
+				{
+					AddComponent(type);
+				}
+			}
 		}
 
 		public Transform transform

@@ -141,4 +141,10 @@ namespace UnityEngine
 			return current;
 		}
 	}
+
+	// A transform laid out by the UI: only its size is kept here.
+	public class RectTransform : Transform
+	{
+		public Vector2 sizeDelta { get; set; }
+	}
 }

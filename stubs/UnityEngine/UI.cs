@@ -39,6 +39,16 @@ namespace UnityEngine.UI
 		public string text { get; set; }
 	}
 
+	public class RawImage : Graphic
+	{
+		public Texture texture { get; set; }
+
+		// Sizes the image to its texture: nothing is drawn here.
+		public void SetNativeSize()
+		{
+		}
+	}
+
 	public class Image : Graphic
 	{
 		public float fillAmount { get; set; } = 1.0f;

@@ -4,6 +4,7 @@ public enum EasingType
 {
 	LINEAR,
 	IN_QUADRATIC,
+	OUT_QUADRATIC,
 	IN_OUT_QUADRATIC,
 	IN_CUBIC,
 	OUT_CUBIC
@@ -57,6 +58,9 @@ public static class Easing
 		{
 			case EasingType.IN_QUADRATIC:
 				return t * t;
+
+			case EasingType.OUT_QUADRATIC:
+				return 1.0f - (1.0f - t) * (1.0f - t);
 
 			case EasingType.IN_OUT_QUADRATIC:
 				return (t < 0.5f) ? 2.0f * t * t : 1.0f - 2.0f * (1.0f - t) * (1.0f - t);

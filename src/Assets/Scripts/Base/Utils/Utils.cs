@@ -13,6 +13,13 @@ public static class Utils
 		return Report(component != null, typeof(T).Name, name, parent);
 	}
 
+	public static bool BindGameObject(ref GameObject gameObject, string name, Transform parent = null)
+	{
+		Transform t = Find(name, parent);
+		gameObject = (t != null) ? t.gameObject : null;
+		return Report(gameObject != null, "GameObject", name, parent);
+	}
+
 	public static bool BindTransform(ref Transform transform, string name, Transform parent = null)
 	{
 		transform = Find(name, parent);
@@ -45,6 +52,18 @@ public static class Utils
 	public static T GetRandomElement<T>(T[] array)
 	{
 		return array[UnityEngine.Random.Range(0, array.Length)];
+	}
+
+	// Puts the list in a random order.
+	public static void Shuffle<T>(List<T> list)
+	{
+		for (int i = list.Count - 1; i > 0; i--)
+		{
+			int j = UnityEngine.Random.Range(0, i + 1);
+			T t = list[i];
+			list[i] = list[j];
+			list[j] = t;
+		}
 	}
 
 	// An element picked with a probability proportional to its weight.
