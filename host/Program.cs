@@ -192,6 +192,30 @@ namespace Host
 				Console.WriteLine("tips screen: " + (Shown(tipsDisplay, "InstructionsContainer") ? "instructions"
 					: tipsDisplay.transform.Find("AnimatingContainer/ActiveContainer/GameTipText").GetComponent<Text>().text));
 			}
+			if (UnityEngine.Object.FindObjectOfType<BattleMachine>() != null)
+			{
+				ProfileBattle battle = profile.battle;
+				TimeSpan left = battle.date - DateTime.UtcNow;
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "battle: {0}, last {1}, pet power {2:F0}, enemy power {3:F0}",
+					left <= TimeSpan.Zero ? "ready" : string.Format(CultureInfo.InvariantCulture, "next in {0}:{1:00}:{2:00}", (int)left.TotalHours, left.Minutes, left.Seconds),
+					battle.victory ? "won" : "lost", profile.pet.power, battle.enemyPower));
+			}
+			HubBattleDisplay battleDisplay = UnityEngine.Object.FindObjectOfType<HubBattleDisplay>();
+			if (battleDisplay != null && Shown(battleDisplay, "AnimatingContainer"))
+			{
+				Console.WriteLine("battle screen: " + (Shown(battleDisplay, "InstructionsContainer") ? "instructions" : Text(battleDisplay, "TitleText")
+					+ " " + Text(battleDisplay, "TimerText") + ", powers " + Text(battleDisplay, "PetPowerValue") + " / " + Text(battleDisplay, "EnemyPowerValue")));
+			}
+			BattleArenaProgressDisplay progress = UnityEngine.Object.FindObjectOfType<BattleArenaProgressDisplay>();
+			if (progress != null)
+			{
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "arena progress: {0:F2}", Field(progress, "m_currentProgress")));
+			}
+			if (PrizeMachine.instance != null)
+			{
+				object prize = Field(PrizeMachine.instance, "m_prize");
+				Console.WriteLine("prize machine: " + Field(PrizeMachine.instance, "m_state") + (prize != null ? ", " + ((Prize)prize).name : string.Empty));
+			}
 			IdleMessage idleMessage = UnityEngine.Object.FindObjectOfType<IdleMessage>();
 			if (idleMessage != null && Shown(idleMessage, "Container"))
 			{
@@ -206,6 +230,11 @@ namespace Host
 		private static object State(MonoBehaviour behaviour)
 		{
 			return Field(behaviour, "m_state");
+		}
+
+		private static string Text(Component root, string name)
+		{
+			return Utils.FindTransform(root.transform, name).GetComponent<Text>().text;
 		}
 
 		// Whether the descendant of that name is active, as a player would see it shown.

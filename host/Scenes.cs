@@ -15,6 +15,16 @@ namespace Host
 			Engine.RegisterScene("Boot", Boot);
 			Engine.RegisterScene("Intro", Intro);
 			Engine.RegisterScene("Hub", Hub);
+			Engine.RegisterScene("BattleArena", BattleArena);
+			Engine.RegisterScene("Evolution", Evolution);
+
+			Engine.RegisterPrefab("Prefabs/General/Prize", () =>
+			{
+				GameObject prize = new GameObject("Prize");
+				prize.AddComponent<SphereCollider>().radius = 0.2f;
+				prize.AddComponent<Prize>();
+				return prize;
+			});
 
 			foreach (string toy in new[] { "Ball", "Bone" })
 			{
@@ -79,6 +89,9 @@ namespace Host
 			Create("PetAudioManager", game).AddComponent<PetAudioManager>();
 			Create("ToyManager", game).AddComponent<ToyManager>();
 			Create("FoodItemManager", game).AddComponent<FoodItemManager>();
+			Create("RewardManager", game).AddComponent<RewardManager>();
+			Create("AttachmentManager", game).AddComponent<AttachmentManager>();
+			Create("DecorationManager", game).AddComponent<DecorationManager>();
 
 			GameObject avatar = Create("Avatar");
 			avatar.AddComponent<Avatar>();
@@ -211,6 +224,26 @@ namespace Host
 			Create("GameTipText", Create("ActiveContainer", tipsAnimating)).AddComponent<Text>();
 			Engine.SetField(tipsDisplay.AddComponent<HubGameTipsDisplay>(), "m_teleporter", tipsTeleporter);
 
+			Teleporter battleTeleporter = Teleporter("BattleTeleporter", new Vector3(5, 0, 0));
+			GameObject battle = Create("BattleMachine", null, new Vector3(6.2f, 0, 0));
+			Button("BattleButton", battle, new Vector3(0, 1.1f, 0));
+			Engine.SetField(battle.AddComponent<BattleMachine>(), "m_teleporter", battleTeleporter);
+			GameObject battleDisplay = Create("HubBattleDisplay", null, new Vector3(6.2f, 2.0f, 0.8f));
+			GameObject battleAnimating = Create("AnimatingContainer", battleDisplay);
+			Create("InstructionsContainer", battleAnimating);
+			GameObject battleActive = Create("ActiveContainer", battleAnimating);
+			foreach (string text in new[] { "TitleText", "PetPowerValue", "EnemyPowerValue", "TimerText", "ReadyCaption" })
+			{
+				Create(text, battleActive).AddComponent<Text>();
+			}
+			Engine.SetField(battleDisplay.AddComponent<HubBattleDisplay>(), "m_teleporter", battleTeleporter);
+
+			Teleporter prizeTeleporter = Teleporter("PrizeTeleporter", new Vector3(-1.5f, 0, -3));
+			GameObject prizeMachine = Create("PrizeMachine", null, new Vector3(-1.5f, 0, -4.2f));
+			prizeMachine.AddComponent<Animator>();
+			Create("LOC_Prize", prizeMachine, new Vector3(0, 1.2f, 0));
+			Engine.SetField(prizeMachine.AddComponent<PrizeMachine>(), "m_teleporter", prizeTeleporter);
+
 			GameObject rack = Create("ToyRack", null, new Vector3(-2, 0, 1));
 			for (int i = 0; i < 3; i++)
 			{
@@ -226,6 +259,37 @@ namespace Host
 			{
 				Create("PointOfInterest", null, point).tag = "PointOfInterest";
 			}
+		}
+
+		private static void BattleArena()
+		{
+			Create("BattleArenaRoom").AddComponent<BattleArenaRoom>();
+			Teleporter("BattleArenaTeleporter", new Vector3(0, 0, 0));
+
+			GameObject controller = Create("BattleController", null, new Vector3(0, 0, 4));
+			Create("PlayerPet", controller, new Vector3(-1, 0, 0)).AddComponent<BattlePet>();
+			Create("EnemyPet", controller, new Vector3(1, 0, 0)).AddComponent<BattlePet>();
+			controller.AddComponent<BattleController>();
+
+			GameObject display = Create("BattleArenaProgressDisplay", null, new Vector3(0, 2.5f, 6));
+			Create("InstructionsContainer", display);
+			Create("PetPowerValue", Create("PetContainer", display)).AddComponent<Text>();
+			Create("EnemyPowerValue", Create("EnemyContainer", display)).AddComponent<Text>();
+			GameObject progress = Create("ProgressContainer", display);
+			Create("PetProgressSlider", progress).AddComponent<Slider>();
+			Create("EnemyProgressSlider", progress).AddComponent<Slider>();
+			Create("HitIcon", progress).AddComponent<Image>();
+			display.AddComponent<BattleArenaProgressDisplay>();
+		}
+
+		private static void Evolution()
+		{
+			GameObject room = Create("EvolutionRoom");
+			Create("PrevEvolution", room, new Vector3(0, 0, 3)).AddComponent<PetVisual>();
+			Create("CurrentEvolution", room, new Vector3(0, 0, 3)).AddComponent<PetVisual>();
+			Create("EvolutionMessage", room);
+			room.AddComponent<EvolutionRoom>();
+			Teleporter("EvolutionTeleporter", new Vector3(0, 0, 0));
 		}
 
 		private static Teleporter Teleporter(string name, Vector3 position)

@@ -27,13 +27,15 @@ namespace Tests
 	public class EvolutionFlowTests
 	{
 		[Fact]
-		public void PetWithTheNextLevelsXPEvolvesAndIsSaved()
+		public void PetWithTheNextLevelsXPEvolvesThenGoesToTheHubAndIsSaved()
 		{
 			using (GameRun run = new GameRun())
 			{
 				File.WriteAllText(run.profilePath, Profiles.Pet(xp: 100, introOpen: true));
-				string output = run.Play("wait 6");
-				Assert.Contains("Scene 'Evolution' couldn't be loaded", output);
+				string output = run.Play("wait 20", "status");
+				Assert.Matches("Room 'Evolution' loaded(.|\n)*EvolutionRoom: animation Happy(.|\n)*Fader: fading out over 0.15s\nFader: fading in over 0.75s\n"
+					+ "EvolutionRoom: animation Victory(.|\n)*Room 'Hub' loaded \\(reset\\)", output);
+				Assert.Contains("pet: level 1, xp 0", output);
 
 				JSONNode pet = JSONNode.Parse(File.ReadAllText(run.profilePath))["pet"];
 				Assert.Equal(1, pet["evolutionLevel"].AsInt);

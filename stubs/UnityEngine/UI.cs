@@ -39,6 +39,11 @@ namespace UnityEngine.UI
 		public string text { get; set; }
 	}
 
+	public class Slider : Selectable
+	{
+		public float value { get; set; }
+	}
+
 	public class RawImage : Graphic
 	{
 		public Texture texture { get; set; }

@@ -7,7 +7,8 @@ public enum EasingType
 	OUT_QUADRATIC,
 	IN_OUT_QUADRATIC,
 	IN_CUBIC,
-	OUT_CUBIC
+	OUT_CUBIC,
+	IN_OUT_CUBIC
 }
 
 // Interpolates from one value to another over a duration, shaped by an easing curve.
@@ -70,6 +71,9 @@ public static class Easing
 
 			case EasingType.OUT_CUBIC:
 				return 1.0f - Mathf.Pow(1.0f - t, 3.0f);
+
+			case EasingType.IN_OUT_CUBIC:
+				return (t < 0.5f) ? 4.0f * t * t * t : 1.0f - 4.0f * (1.0f - t) * (1.0f - t) * (1.0f - t);
 
 			default:
 				return t;

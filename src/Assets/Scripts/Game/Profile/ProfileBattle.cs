@@ -1,12 +1,14 @@
 using SimpleJSON;
 
-// The next battle: when it can be fought and the enemy pet's looks.
+// The battles: the last one's result, when the next can be fought, and the enemy's power and looks.
 public class ProfileBattle : ProfileEntry {
   public ProfileBattle() : base() {
   }
 
   // When the next battle can be fought; a new pet's is ready at once.
   public System.DateTime date { get; set; }
+  public bool victory { get; set; }
+  public float enemyPower { get; set; }
   public string enemySkin { get; set; }
   public string enemyPattern { get; set; }
   public string enemyPatternColor { get; set; }
@@ -22,6 +24,8 @@ public class ProfileBattle : ProfileEntry {
 
   public override void Reset() {
     date = System.DateTime.UtcNow;
+    victory = false;
+    enemyPower = Config.instance.GetValue<float>("Stats.Power.InitialValue", 0.0f);
     enemySkin = string.Empty;
     enemyPattern = string.Empty;
     enemyPatternColor = string.Empty;
@@ -31,6 +35,12 @@ public class ProfileBattle : ProfileEntry {
     if(data["date"] != null) {
       date = DecodeDateTime(data["date"]);
     }
+    if(data["victory"] != null) {
+      victory = data["victory"].AsBool;
+    }
+    if(data["enemyPower"] != null) {
+      enemyPower = data["enemyPower"].AsFloat;
+    }
     enemySkin = data["enemySkin"];
     enemyPattern = data["enemyPattern"];
     enemyPatternColor = data["enemyPatternColor"];
@@ -39,6 +49,8 @@ public class ProfileBattle : ProfileEntry {
   public override JSONNode Save(System.DateTime timestamp = default(System.DateTime)) {
     JSONClass json = new JSONClass();
     json.Add("date", EncodeDateTime(date));
+    json.Add("victory", new JSONData(victory));
+    json.Add("enemyPower", new JSONData(enemyPower));
     json.Add("enemySkin", new JSONData(enemySkin));
     json.Add("enemyPattern", new JSONData(enemyPattern));
     json.Add("enemyPatternColor", new JSONData(enemyPatternColor));

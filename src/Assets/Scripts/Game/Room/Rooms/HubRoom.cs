@@ -53,6 +53,7 @@ public class HubRoom : Room {
   protected override void OnUnload() {
     Teleporter.OnActivated -= OnTeleporterActivated;
 
+    Profile.instance.Save();
     ToyManager.instance.Destroy();
 
     m_pet.Destroy();
