@@ -49,6 +49,14 @@ namespace Host
 						Engine.SetButton("Fire1", false);
 						break;
 
+					case "hold":
+						Engine.SetButton("Fire1", true);
+						break;
+
+					case "release":
+						Engine.SetButton("Fire1", false);
+						break;
+
 					case "status":
 						Status();
 						break;
@@ -58,7 +66,7 @@ namespace Host
 						return 0;
 
 					default:
-						Console.WriteLine("commands: look [object], press, wait <seconds>, status, quit");
+						Console.WriteLine("commands: look [object], press, hold, release, wait <seconds>, status, quit");
 						break;
 				}
 			}
@@ -220,6 +228,16 @@ namespace Host
 			if (idleMessage != null && Shown(idleMessage, "Container"))
 			{
 				Console.WriteLine("idle message: " + idleMessage.transform.Find("Container/Text").GetComponent<Text>().text);
+			}
+			if (DebugPanelController.instance != null)
+			{
+				Console.WriteLine("debug panel: " + Field(DebugPanelController.instance, "m_state") + (DebugPanelController.instance.transform.parent == Camera.main.transform ? ", carried" : string.Empty)
+					+ string.Format(CultureInfo.InvariantCulture, ", time scale {0}", Time.timeScale));
+				DebugPanelInfoDisplay info = UnityEngine.Object.FindObjectOfType<DebugPanelInfoDisplay>();
+				if (info != null)
+				{
+					Console.WriteLine("debug info: " + Text(info, "InfoText").Trim().Replace("\n\n", "\n").Replace("\n", "; "));
+				}
 			}
 			GazeTarget target = VRInputController.instance.currentTarget;
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture,

@@ -13,6 +13,7 @@ namespace Host
 		public static void Register()
 		{
 			Engine.RegisterScene("Boot", Boot);
+			DebugPanel.Register();
 			Engine.RegisterScene("Intro", Intro);
 			Engine.RegisterScene("Hub", Hub);
 			Engine.RegisterScene("BattleArena", BattleArena);
@@ -92,6 +93,10 @@ namespace Host
 			Create("RewardManager", game).AddComponent<RewardManager>();
 			Create("AttachmentManager", game).AddComponent<AttachmentManager>();
 			Create("DecorationManager", game).AddComponent<DecorationManager>();
+			GameObject analytics = Create("AnalyticsManager", game);
+			Create("ConsoleAnalyticsLogger", analytics).AddComponent<ConsoleAnalyticsLogger>();
+			Create("UnityAnalyticsLogger", analytics).AddComponent<UnityAnalyticsLogger>();
+			analytics.AddComponent<AnalyticsManager>();
 
 			GameObject avatar = Create("Avatar");
 			avatar.AddComponent<Avatar>();
@@ -120,6 +125,8 @@ namespace Host
 			reticle.AddComponent<GazeReticle>();
 			Create("SelectionFill", reticle).AddComponent<Image>();
 			Create("Center", reticle).AddComponent<Image>();
+
+			DebugPanelController.Create(avatar.transform);
 
 			Create("Loader").AddComponent<Loader>();
 		}

@@ -29,14 +29,14 @@ Utils.BindGameObject(ref m_battleOfflineContainer, "BattleOffline", transform);
 Utils.BindGameObject(ref m_battleOnlineContainer, "BattleOnline", transform);
 
 var timeScaleRoot = Utils.FindTransform(transform, "TimeScale", false);
-m_timeScaleButtons = timeScaleRoot.GetComponentsInChildren<Button>();
+m_timeScaleButtons = timeScaleRoot.GetComponentsInChildren<Button>(true);
 
 for(int i = 0; i < TIME_SCALE_VALUES.Length; i++)
 {
 if(i >= m_timeScaleButtons.Length || m_timeScaleButtons[i] == null)
 continue;
 
-var text = m_timeScaleButtons[i].GetComponentInChildren<Text>();
+var text = m_timeScaleButtons[i].GetComponentInChildren<Text>(true);
 text.text = string.Format("x{0:##0.#}", TIME_SCALE_VALUES[i]);
 m_timeScaleButtons[i].interactable = !Mathf.Approximately(Time.timeScale, TIME_SCALE_VALUES[i]);
 }
@@ -90,6 +90,7 @@ m_fpsText.text = string.Format("{0:0}", m_fps);
 
 protected override void OnButtonClicked(string name)
 {
+if(name.StartsWith("OfflineTime")) HandleOfflineTimeButton(name); else HandleTimeScaleButtons(name);
 }
 
 private void HandleTimeScaleButtons(string name)

@@ -91,6 +91,65 @@ namespace UnityEngine
 		{
 			get { return AppContext.BaseDirectory; }
 		}
+
+		public static string unityVersion
+		{
+			get { return "stand-in"; }
+		}
+
+		public static SystemLanguage systemLanguage
+		{
+			get { return SystemLanguage.English; }
+		}
+	}
+
+	public enum SystemLanguage
+	{
+		English,
+		Unknown
+	}
+
+	// The device the game runs on: this machine, as the runtime reports it.
+	public static class SystemInfo
+	{
+		public static string deviceModel
+		{
+			get { return Environment.MachineName; }
+		}
+
+		public static string operatingSystem
+		{
+			get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; }
+		}
+
+		// Megabytes.
+		public static int systemMemorySize
+		{
+			get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }
+		}
+
+		// Megabytes: nothing is rendered here, so none.
+		public static int graphicsMemorySize
+		{
+			get { return 0; }
+		}
+	}
+
+	// Editor attributes: they only mark fields and methods.
+	[AttributeUsage(AttributeTargets.Field)]
+	public class RangeAttribute : Attribute
+	{
+		public RangeAttribute(float min, float max)
+		{
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Method)]
+	public class ContextMenu : Attribute
+	{
+		public ContextMenu(string itemName)
+		{
+		}
 	}
 
 	public static class Debug
@@ -411,5 +470,27 @@ namespace UnityEngine
 	public class CanvasGroup : Component
 	{
 		public float alpha { get; set; } = 1.0f;
+	}
+}
+
+namespace UnityEngine.Rendering
+{
+	// Imported by the debug panel's scripts, which use nothing from it.
+	public enum ShadowCastingMode
+	{
+		Off,
+		On
+	}
+}
+
+namespace UnityEngine.Analytics
+{
+	// Unity's analytics service: the events are logged.
+	public static class Analytics
+	{
+		public static void CustomEvent(string customEventName, System.Collections.Generic.IDictionary<string, object> eventData)
+		{
+			Debug.LogFormat("Analytics: {0}{1}", customEventName, eventData != null ? " " + string.Join(", ", System.Linq.Enumerable.Select(eventData, pair => pair.Key + "=" + pair.Value)) : string.Empty);
+		}
 	}
 }

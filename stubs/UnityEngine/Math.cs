@@ -304,6 +304,8 @@ namespace UnityEngine
 			return result;
 		}
 		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }

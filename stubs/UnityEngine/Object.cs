@@ -243,13 +243,19 @@ namespace UnityEngine
 			}
 		}
 
+		// The first active object of that name; a path "Parent/Child" names an object under another.
 		public static GameObject Find(string name)
 		{
+			string[] path = name.Split(new[] { '/' }, 2);
 			foreach (GameObject go in Engine.liveObjects)
 			{
-				if (go.name == name && go.activeInHierarchy)
+				if (go.name == path[0] && go.activeInHierarchy)
 				{
-					return go;
+					Transform found = (path.Length > 1) ? go.transform.Find(path[1]) : go.transform;
+					if (found != null && found.gameObject.activeInHierarchy)
+					{
+						return found.gameObject;
+					}
 				}
 			}
 			return null;

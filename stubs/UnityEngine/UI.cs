@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
 
 	public class UnityEvent
 	{
@@ -22,6 +23,29 @@ namespace UnityEngine.Events
 			foreach (UnityAction call in m_listeners.ToArray())
 			{
 				call();
+			}
+		}
+	}
+
+	public class UnityEvent<T0>
+	{
+		private readonly List<UnityAction<T0>> m_listeners = new List<UnityAction<T0>>();
+
+		public void AddListener(UnityAction<T0> call)
+		{
+			m_listeners.Add(call);
+		}
+
+		public void RemoveAllListeners()
+		{
+			m_listeners.Clear();
+		}
+
+		public void Invoke(T0 arg0)
+		{
+			foreach (UnityAction<T0> call in m_listeners.ToArray())
+			{
+				call(arg0);
 			}
 		}
 	}
@@ -98,6 +122,12 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable, ISubmitHandler
 	{
+		public class ToggleEvent : UnityEngine.Events.UnityEvent<bool>
+		{
+		}
+
+		public ToggleEvent onValueChanged { get; } = new ToggleEvent();
+
 		public bool isOn { get; set; }
 
 		// Only the left button toggles, as Unity.
@@ -119,6 +149,7 @@ namespace UnityEngine.UI
 			if (IsPressable())
 			{
 				isOn = !isOn;
+				onValueChanged.Invoke(isOn);
 			}
 		}
 	}

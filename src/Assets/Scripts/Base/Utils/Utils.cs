@@ -49,6 +49,22 @@ public static class Utils
 		return null;
 	}
 
+	// The multiple of step nearest to value.
+	public static float RoundToNearest(float value, float step)
+	{
+		return Mathf.Round(value / step) * step;
+	}
+
+	// Puts the root and everything under it on the named layer.
+	public static void SetLayer(Transform root, string layerName)
+	{
+		root.gameObject.layer = LayerMask.NameToLayer(layerName);
+		for (int i = 0; i < root.childCount; i++)
+		{
+			SetLayer(root.GetChild(i), layerName);
+		}
+	}
+
 	public static T GetRandomElement<T>(T[] array)
 	{
 		return array[UnityEngine.Random.Range(0, array.Length)];

@@ -53,7 +53,7 @@ public class HubRoom : Room {
   protected override void OnUnload() {
     Teleporter.OnActivated -= OnTeleporterActivated;
 
-    Profile.instance.Save();
+    Profile.instance.Save(Profile.instance.meta.modifiedTimestamp);
     ToyManager.instance.Destroy();
 
     m_pet.Destroy();
