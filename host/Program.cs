@@ -14,8 +14,20 @@ namespace Host
 	{
 		public static int Main(string[] args)
 		{
+			string scene = "Boot";
+			for (int i = 0; i + 1 < args.Length; i += 2)
+			{
+				if (args[i] == "--ad-server")
+				{
+					Scenes.AdServerUrl = args[i + 1];
+				}
+				else if (args[i] == "--scene")
+				{
+					scene = args[i + 1];
+				}
+			}
 			Scenes.Register();
-			UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+			UnityEngine.SceneManagement.SceneManager.LoadScene(scene);
 
 			string line;
 			while ((line = Console.ReadLine()) != null)
@@ -98,7 +110,10 @@ namespace Host
 			s_lookTarget = null;
 			if (name == null)
 			{
-				VRInputController.instance.transform.localRotation = Quaternion.identity;
+				foreach (Camera camera in UnityEngine.Object.FindObjectsOfType<Camera>())
+				{
+					camera.transform.localRotation = Quaternion.identity;
+				}
 				return;
 			}
 			GameObject target = GameObject.Find(name);
@@ -118,7 +133,6 @@ namespace Host
 			{
 				return;
 			}
-			Transform head = VRInputController.instance.transform;
 			Vector3 point = s_lookTarget.transform.position;
 			BoxCollider box = s_lookTarget.GetComponent<BoxCollider>();
 			SphereCollider sphere = s_lookTarget.GetComponent<SphereCollider>();
@@ -130,7 +144,14 @@ namespace Host
 			{
 				point = s_lookTarget.transform.TransformPoint(sphere.center);
 			}
-			head.rotation = Quaternion.LookRotation(point - head.position);
+			// Head tracking turns every camera.
+			foreach (Camera camera in UnityEngine.Object.FindObjectsOfType<Camera>())
+			{
+				if (camera.enabled)
+				{
+					camera.transform.rotation = Quaternion.LookRotation(point - camera.transform.position);
+				}
+			}
 		}
 
 		private static void Status()
@@ -228,6 +249,11 @@ namespace Host
 			if (idleMessage != null && Shown(idleMessage, "Container"))
 			{
 				Console.WriteLine("idle message: " + idleMessage.transform.Find("Container/Text").GetComponent<Text>().text);
+			}
+			Quarafen.Interface.InterstitialPlacement hubInterstitial = GameObject.Find("HubInterstitial") != null ? GameObject.Find("HubInterstitial").GetComponent<Quarafen.Interface.InterstitialPlacement>() : null;
+			if (Quarafen.Internal.AdManager.Instance != null)
+			{
+				Console.WriteLine("ads: " + Quarafen.Internal.AdManager.Instance.currentState + (hubInterstitial != null ? ", hub video " + (hubInterstitial.VideoIsReady ? "ready" : "not ready") : string.Empty));
 			}
 			if (DebugPanelController.instance != null)
 			{

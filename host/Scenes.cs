@@ -8,6 +8,9 @@ namespace Host
 {
 	public static class Scenes
 	{
+		// The ad server the scene's AdManager talks to (--ad-server).
+		public static string AdServerUrl = "http://127.0.0.1:8642";
+
 		private static readonly string[] PET_BONES = { "tail2_Joint6", "T_joint_02", "tail2_Joint4" };
 
 		public static void Register()
@@ -18,6 +21,16 @@ namespace Host
 			Engine.RegisterScene("Hub", Hub);
 			Engine.RegisterScene("BattleArena", BattleArena);
 			Engine.RegisterScene("Evolution", Evolution);
+			Engine.RegisterScene("InterstitialProxy", InterstitialProxy);
+			Engine.RegisterScene("QuarafenPlayer", QuarafenPlayer);
+
+			Engine.RegisterPrefab("Prefabs/Quarafen/Player360", () => Screen("Player360"));
+			Engine.RegisterPrefab("Prefabs/Quarafen/Player2d", () =>
+			{
+				GameObject player = new GameObject("Player2d");
+				Screen("Screen").transform.SetParent(player.transform, false);
+				return player;
+			});
 
 			Engine.RegisterPrefab("Prefabs/General/Prize", () =>
 			{
@@ -97,6 +110,9 @@ namespace Host
 			Create("ConsoleAnalyticsLogger", analytics).AddComponent<ConsoleAnalyticsLogger>();
 			Create("UnityAnalyticsLogger", analytics).AddComponent<UnityAnalyticsLogger>();
 			analytics.AddComponent<AnalyticsManager>();
+
+			GameObject ads = Create("AdManager");
+			Engine.SetField(ads.AddComponent<Quarafen.Internal.AdManager>(), "m_serverUrl", AdServerUrl);
 
 			GameObject avatar = Create("Avatar");
 			avatar.AddComponent<Avatar>();
@@ -251,6 +267,19 @@ namespace Host
 			Create("LOC_Prize", prizeMachine, new Vector3(0, 1.2f, 0));
 			Engine.SetField(prizeMachine.AddComponent<PrizeMachine>(), "m_teleporter", prizeTeleporter);
 
+			Create("HubInterstitial", null, new Vector3(3.5f, 1.5f, -2.5f)).AddComponent<Quarafen.Interface.InterstitialPlacement>().placementId = "hub-interstitial";
+			Teleporter interstitialTeleporter = Teleporter("InterstitialTeleporter", new Vector3(3.5f, 0, -1.5f));
+			GameObject interstitial = Create("InterstitialMachine", null, new Vector3(3.5f, 0, -2.7f));
+			Button("InterstitialButton", interstitial, new Vector3(0, 1.1f, 0));
+			Engine.SetField(interstitial.AddComponent<InterstitialMachine>(), "m_teleporter", interstitialTeleporter);
+			GameObject interstitialDisplay = Create("HubInterstitialDisplay", null, new Vector3(3.5f, 2.0f, -3.0f));
+			GameObject interstitialAnimating = Create("AnimatingContainer", interstitialDisplay);
+			foreach (string container in new[] { "ActiveContainer", "InactiveContainer", "InstructionsContainer" })
+			{
+				Create(container, interstitialAnimating);
+			}
+			Engine.SetField(interstitialDisplay.AddComponent<HubInterstitialDisplay>(), "m_teleporter", interstitialTeleporter);
+
 			GameObject rack = Create("ToyRack", null, new Vector3(-2, 0, 1));
 			for (int i = 0; i < 3; i++)
 			{
@@ -297,6 +326,56 @@ namespace Host
 			Create("EvolutionMessage", room);
 			room.AddComponent<EvolutionRoom>();
 			Teleporter("EvolutionTeleporter", new Vector3(0, 0, 0));
+		}
+
+		// The room that takes the player to the video player scene and back to the Hub.
+		private static void InterstitialProxy()
+		{
+			Create("InterstitialProxyRoom").AddComponent<InterstitialProxyRoom>();
+			Create("ProxyInterstitial").AddComponent<Quarafen.Interface.InterstitialPlacement>().placementId = "hub-interstitial";
+		}
+
+		// The SDK's video player: a camera of its own, the calls to action and the notification effect.
+		private static void QuarafenPlayer()
+		{
+			GameObject camera = Create("Camera", null, new Vector3(0, 1.6f, 0));
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			camera.AddComponent<AudioListener>();
+			camera.AddComponent<Quarafen.Internal.GazeSelector>().enabled = false;
+
+			GameObject reticle = Create("Reticle");
+			reticle.SetActive(false);
+			GameObject cta2d = Create("CtaButton2d", null, new Vector3(0, 1.0f, 2.5f));
+			cta2d.AddComponent<Quarafen.Internal.CtaButton>();
+			cta2d.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.05f);
+			cta2d.SetActive(false);
+			GameObject cta360 = Create("CtaButton360");
+			GameObject cta360Button = Create("CtaButton", cta360, new Vector3(0, 1.0f, 2.5f));
+			cta360Button.AddComponent<Quarafen.Internal.CtaButton>();
+			cta360Button.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.05f);
+			cta360.SetActive(false);
+
+			GameObject notification = Create("CtaNotification");
+			notification.AddComponent<ParticleSystem>();
+			notification.AddComponent<AudioSource>();
+			GameObject text = Create("Text", notification);
+			text.SetActive(false);
+			notification.AddComponent<CtaNotification>()._textMeshes = new[] { text.AddComponent<TextMesh>() };
+
+			Quarafen.Internal.InterstitialLauncher launcher = camera.AddComponent<Quarafen.Internal.InterstitialLauncher>();
+			launcher.reticle = reticle;
+			launcher.cta2dButton = cta2d;
+			launcher.cta360Button = cta360;
+			launcher.player360 = Resources.Load("Prefabs/Quarafen/Player360") as GameObject;
+			launcher.player2d = Resources.Load("Prefabs/Quarafen/Player2d") as GameObject;
+		}
+
+		private static GameObject Screen(string name)
+		{
+			GameObject screen = new GameObject(name);
+			screen.AddComponent<MeshRenderer>().material = new Material();
+			return screen;
 		}
 
 		private static Teleporter Teleporter(string name, Vector3 position)

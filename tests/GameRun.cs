@@ -17,6 +17,9 @@ namespace Tests
 
 		public string folder { get; private set; }
 
+		// Extra command-line options for the host, e.g. "--ad-server <url>".
+		public string arguments { get; set; }
+
 		public string profilePath
 		{
 			get { return Path.Combine(folder, "profile", "profile.json"); }
@@ -25,7 +28,7 @@ namespace Tests
 		public string Play(params string[] commands)
 		{
 			string host = Path.Combine(AppContext.BaseDirectory, "host.dll");
-			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + host + "\"")
+			ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + host + "\" " + arguments)
 			{
 				WorkingDirectory = folder,
 				RedirectStandardInput = true,

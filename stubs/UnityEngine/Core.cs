@@ -250,6 +250,35 @@ namespace UnityEngine
 	{
 	}
 
+	public enum TextureFormat
+	{
+		RGBA32 = 4
+	}
+
+	// A texture drawn by a native plugin: here it only keeps the native handle it is given.
+	public class Texture2D : Texture
+	{
+		private IntPtr m_nativeTexture;
+
+		public static Texture2D CreateExternalTexture(int width, int height, TextureFormat format, bool mipChain, bool linear, IntPtr nativeTex)
+		{
+			return new Texture2D { m_nativeTexture = nativeTex };
+		}
+
+		public void UpdateExternalTexture(IntPtr nativeTex)
+		{
+			m_nativeTexture = nativeTex;
+		}
+	}
+
+	// The render thread of native plugins: nothing is rendered here.
+	public static class GL
+	{
+		public static void IssuePluginEvent(int eventID)
+		{
+		}
+	}
+
 	public class AudioClip : Object
 	{
 		// A blank clip lasts one second.
@@ -259,9 +288,30 @@ namespace UnityEngine
 		}
 	}
 
+	// Keeps its properties; color is "_Color" (white until set) and mainTexture "_MainTex", as Unity's.
 	public class Material : Object
 	{
 		private readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
+
+		public Color color
+		{
+			get
+			{
+				object value;
+				return m_properties.TryGetValue("_Color", out value) ? (Color)value : Color.white;
+			}
+			set { m_properties["_Color"] = value; }
+		}
+
+		public Texture mainTexture
+		{
+			get
+			{
+				object value;
+				return m_properties.TryGetValue("_MainTex", out value) ? (Texture)value : null;
+			}
+			set { m_properties["_MainTex"] = value; }
+		}
 
 		public void SetColor(string propertyName, Color value)
 		{
@@ -274,9 +324,32 @@ namespace UnityEngine
 		}
 	}
 
+	// No copy per renderer is made here: material and sharedMaterial are the same material.
 	public class Renderer : Component
 	{
-		public Material material { get; set; }
+		private Material m_material;
+
+		public Material material
+		{
+			get { return m_material; }
+			set { m_material = value; }
+		}
+
+		public Material sharedMaterial
+		{
+			get { return m_material; }
+			set { m_material = value; }
+		}
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	// 3D text: nothing is drawn; it keeps its colour.
+	public class TextMesh : Component
+	{
+		public Color color { get; set; } = Color.white;
 	}
 
 	public class Camera : Behaviour
@@ -434,6 +507,11 @@ namespace UnityEngine
 		public bool IsAlive()
 		{
 			return m_playing;
+		}
+
+		public void Play()
+		{
+			Play(true);
 		}
 
 		public void Play(bool withChildren)

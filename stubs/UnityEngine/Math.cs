@@ -96,6 +96,11 @@ namespace UnityEngine
 			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		}
 
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+		{
+			return LerpUnclamped(a, b, Mathf.Clamp01(t));
+		}
+
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
 		{
 			return a + (b - a) * t;
@@ -332,6 +337,11 @@ namespace UnityEngine
 		public static Color operator +(Color x, Color y) { return new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a); }
 		public static Color operator -(Color x, Color y) { return new Color(x.r - y.r, x.g - y.g, x.b - y.b, x.a - y.a); }
 		public static Color operator *(Color x, float d) { return new Color(x.r * d, x.g * d, x.b * d, x.a * d); }
+
+		public static Color Lerp(Color a, Color b, float t)
+		{
+			return a + (b - a) * Mathf.Clamp01(t);
+		}
 
 		public static implicit operator Color(Color32 c)
 		{

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine.Object, GameObject, Component, Behaviour, MonoBehaviour):
-// the object model the game's scripts run on. Only the members the sources call.
+// Stand-in for the Unity engine (UnityEngine.Object, GameObject, Component, Behaviour, MonoBehaviour and
+// its coroutines): the object model the game's scripts run on. Only the members the sources call.
 using System;
 using System.Collections.Generic;
 
@@ -360,6 +360,11 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
+		// The engine resumes the routine once a frame, after Update (see Engine.StartCoroutine).
+		public Coroutine StartCoroutine(System.Collections.IEnumerator routine)
+		{
+			return Engine.StartCoroutine(this, routine);
+		}
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]

@@ -100,6 +100,17 @@ namespace UnityEngine
 			get { return rotation * Vector3.forward; }
 		}
 
+		// Turns the forward axis toward the point, keeping up as near world up as it can; a point at the
+		// transform's own position leaves it as it is.
+		public void LookAt(Vector3 worldPosition)
+		{
+			Vector3 direction = worldPosition - position;
+			if (direction.sqrMagnitude > 1e-10f)
+			{
+				rotation = Quaternion.LookRotation(direction, Vector3.up);
+			}
+		}
+
 		public Matrix4x4 localToWorldMatrix
 		{
 			get { return Matrix4x4.TRS(position, rotation, lossyScale); }

@@ -71,7 +71,6 @@ namespace Quarafen.Internal {
 			#endif
 
 			if(_loadThread.IsAlive) {
-				_loadThread.Abort();
 				while(_loadThread.IsAlive) {
 				}
 			}

@@ -37,7 +37,7 @@ namespace Quarafen.Internal {
 					cta2dButton.SetActive(true);
 				}
 				else if(playOperationInfo.adUnit.info.adType == AdType.Video360) {
-					cta = cta360Button.GetComponentInChildren<CtaButton>();
+					cta = cta360Button.GetComponentInChildren<CtaButton>(true);
 					cta360Button.SetActive(true);
 				}
 				else {
