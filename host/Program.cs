@@ -250,7 +250,8 @@ namespace Host
 			{
 				Console.WriteLine("idle message: " + idleMessage.transform.Find("Container/Text").GetComponent<Text>().text);
 			}
-			Quarafen.Interface.InterstitialPlacement hubInterstitial = GameObject.Find("HubInterstitial") != null ? GameObject.Find("HubInterstitial").GetComponent<Quarafen.Interface.InterstitialPlacement>() : null;
+			GameObject hubInterstitialObject = GameObject.Find("HubInterstitial");
+			Quarafen.Interface.InterstitialPlacement hubInterstitial = hubInterstitialObject != null ? hubInterstitialObject.GetComponent<Quarafen.Interface.InterstitialPlacement>() : null;
 			if (Quarafen.Internal.AdManager.Instance != null)
 			{
 				Console.WriteLine("ads: " + Quarafen.Internal.AdManager.Instance.currentState + (hubInterstitial != null ? ", hub video " + (hubInterstitial.VideoIsReady ? "ready" : "not ready") : string.Empty));

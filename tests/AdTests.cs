@@ -16,8 +16,7 @@ namespace Tests
 		{
 			server = new AdServer.Server(0) { Log = null };
 			server.Start();
-			game = HubProfiles.Start(HubProfiles.Pet(0.9f, 0.5f, 0.9f, 0.9f, 0.5f, extra: ",\"progressGates\":{\"intro\":\"true\",\"interstitial-machine\":\"true\"}")
-				.Replace("\"progressGates\":{\"intro\":\"true\"},", string.Empty));
+			game = HubProfiles.Start(HubProfiles.Pet(0.9f, 0.5f, 0.9f, 0.9f, 0.5f, gates: "interstitial-machine"));
 			game.arguments = "--ad-server " + server.BaseUrl;
 		}
 
@@ -106,8 +105,7 @@ namespace Tests
 		[Fact]
 		public void WithoutAnAdServerTheMachineStaysInactiveAndTheGamePlaysOn()
 		{
-			using (GameRun run = HubProfiles.Start(HubProfiles.Pet(0.9f, 0.5f, 0.9f, 0.9f, 0.5f, extra: ",\"progressGates\":{\"intro\":\"true\",\"interstitial-machine\":\"true\"}")
-				.Replace("\"progressGates\":{\"intro\":\"true\"},", string.Empty)))
+			using (GameRun run = HubProfiles.Start(HubProfiles.Pet(0.9f, 0.5f, 0.9f, 0.9f, 0.5f, gates: "interstitial-machine")))
 			{
 				run.arguments = "--ad-server http://127.0.0.1:9";
 				List<string> commands = new List<string> { "wait 8" };

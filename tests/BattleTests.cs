@@ -14,15 +14,9 @@ namespace Tests
 		// A pet whose battle is due against an enemy of that power, with the given gates open.
 		public static string Due(float enemyPower, params string[] gates)
 		{
-			string open = "\"intro\":\"true\"";
-			foreach (string gate in gates)
-			{
-				open += ",\"" + gate + "\":\"true\"";
-			}
-			string pet = HubProfiles.Pet(1.0f, 0.5f, 1.0f, 1.0f, 0.5f).Replace("\"progressGates\":{\"intro\":\"true\"},", string.Empty);
-			return pet.Substring(0, pet.Length - 1) + string.Format(CultureInfo.InvariantCulture,
-				",\"progressGates\":{{{0}}},\"battle\":{{\"date\":\"{1:o}\",\"victory\":\"false\",\"enemyPower\":\"{2}\",\"enemySkin\":\"\",\"enemyPattern\":\"\",\"enemyPatternColor\":\"\"}}}}",
-				open, DateTime.UtcNow.AddHours(-1), enemyPower);
+			return HubProfiles.Pet(1.0f, 0.5f, 1.0f, 1.0f, 0.5f, extra: string.Format(CultureInfo.InvariantCulture,
+				",\"battle\":{{\"date\":\"{0:o}\",\"victory\":\"false\",\"enemyPower\":\"{1}\",\"enemySkin\":\"\",\"enemyPattern\":\"\",\"enemyPatternColor\":\"\"}}",
+				DateTime.UtcNow.AddHours(-1), enemyPower), gates: gates);
 		}
 	}
 

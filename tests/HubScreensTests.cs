@@ -109,7 +109,7 @@ namespace Tests
 		public void HungryReminderFollowedByFillingTheBowlGivesFeedback()
 		{
 			using (GameRun run = HubProfiles.Start(HubProfiles.Pet(0.9f, 0.5f, 0.9f, 0.2f, 0.5f,
-				extra: BattleLater().TrimEnd('}') + "},\"progressGates\":{\"intro\":\"true\",\"food-selection-machine\":\"true\"}")))
+				extra: BattleLater(), gates: "food-selection-machine")))
 			{
 				string output = run.Play("wait 6", "look FoodTeleporter", "wait 1.5", "look", "wait 21", "status",
 					"look SelectButton", "wait 1.5", "look", "wait 0.5", "status");

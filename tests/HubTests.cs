@@ -10,13 +10,15 @@ namespace Tests
 	// The hub as a player lives in it: each test starts the game with the intro done and plays one job.
 	public static class HubProfiles
 	{
-		public static string Pet(float energy, float happiness, float health, float hunger, float weight, double hoursAgo = 0, string extra = "")
+		// A pet past the intro, its profile saved hoursAgo; gates names more progress gates open.
+		public static string Pet(float energy, float happiness, float health, float hunger, float weight, double hoursAgo = 0, string extra = "", params string[] gates)
 		{
 			return string.Format(CultureInfo.InvariantCulture,
-				"{{\"version\":\"1\",\"progressGates\":{{\"intro\":\"true\"}},\"meta\":{{\"sessions\":\"1\",\"modifiedTimestamp\":\"{0:o}\"}},"
+				"{{\"version\":\"1\",\"progressGates\":{{\"intro\":\"true\"{7}}},\"meta\":{{\"sessions\":\"1\",\"modifiedTimestamp\":\"{0:o}\"}},"
 				+ "\"pet\":{{\"evolutionLevel\":\"0\",\"xp\":\"0\",\"skin\":\"sand\",\"pattern\":\"spots\",\"patternColor\":\"red\","
 				+ "\"energy\":\"{1}\",\"happiness\":\"{2}\",\"health\":\"{3}\",\"hunger\":\"{4}\",\"weight\":\"{5}\"}}{6}}}",
-				DateTime.UtcNow.AddHours(-hoursAgo), energy, happiness, health, hunger, weight, extra);
+				DateTime.UtcNow.AddHours(-hoursAgo), energy, happiness, health, hunger, weight, extra,
+				string.Concat(Array.ConvertAll(gates, gate => ",\"" + gate + "\":\"true\"")));
 		}
 
 		public static GameRun Start(string profile)
