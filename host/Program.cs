@@ -156,6 +156,11 @@ namespace Host
 
 		private static void Status()
 		{
+			if (RoomManager.instance == null)
+			{
+				SampleStatus();
+				return;
+			}
 			Room room = RoomManager.instance.currentRoom;
 			Profile profile = Profile.instance;
 			ProfilePet pet = profile.pet;
@@ -250,6 +255,15 @@ namespace Host
 			{
 				Console.WriteLine("idle message: " + idleMessage.transform.Find("Container/Text").GetComponent<Text>().text);
 			}
+			if (TimeMachine.instance != null)
+			{
+				AdObjectController adObject = UnityEngine.Object.FindObjectOfType<AdObjectController>();
+				TimeSpan next = profile.hub.nextAdTimestamp - DateTime.UtcNow;
+				Component model = (Component)Field(adObject, "m_gazeTarget");
+				Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "time machine: {0}, ad object {1}{2} ({3:F0} s left), next ad {4}, gate {5}",
+					State(TimeMachine.instance), State(adObject), adObject.ready ? " " + model.name : string.Empty, adObject.timeRemaining, next > TimeSpan.Zero ? string.Format(CultureInfo.InvariantCulture, "in {0:F0} s", next.TotalSeconds) : "due",
+					profile.progressGates.IsOpen(TimeMachine.PROGRESS_GATE_ID) ? "open" : "closed"));
+			}
 			GameObject hubInterstitialObject = GameObject.Find("HubInterstitial");
 			Quarafen.Interface.InterstitialPlacement hubInterstitial = hubInterstitialObject != null ? hubInterstitialObject.GetComponent<Quarafen.Interface.InterstitialPlacement>() : null;
 			if (Quarafen.Internal.AdManager.Instance != null)
@@ -269,6 +283,34 @@ namespace Host
 			GazeTarget target = VRInputController.instance.currentTarget;
 			Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
 				"looking at: {0}", target != null ? target.name + string.Format(CultureInfo.InvariantCulture, " (selection {0:F2})", VRInputController.instance.selectionProgress) : "nothing"));
+		}
+
+		// The SDK's sample scene: the ads, the triggers' texts, the 3D ad shown and the debug console.
+		private static void SampleStatus()
+		{
+			if (Quarafen.Internal.AdManager.Instance != null)
+			{
+				Console.WriteLine("ads: " + Quarafen.Internal.AdManager.Instance.currentState);
+			}
+			foreach (SampleTrigger trigger in UnityEngine.Object.FindObjectsOfType<SampleTrigger>())
+			{
+				Console.WriteLine("trigger " + trigger.name + ": " + trigger.buttonText.text.Replace("\n", " ") + (trigger.GetComponent<Button>().interactable ? string.Empty : " (not interactable)"));
+			}
+			GameObject contents = GameObject.Find("SampleObject3d/Contents");
+			if (contents != null)
+			{
+				string models = string.Empty;
+				for (int i = 0; i < contents.transform.childCount; i++)
+				{
+					models += contents.transform.GetChild(i).gameObject.activeSelf ? " " + contents.transform.GetChild(i).name : string.Empty;
+				}
+				Console.WriteLine("3D ad:" + models);
+			}
+			Quarafen.Internal.DebugUi console = UnityEngine.Object.FindObjectOfType<Quarafen.Internal.DebugUi>();
+			if (console != null)
+			{
+				Console.WriteLine("debug console: " + console.transform.Find("Text").GetComponent<Text>().text.Replace("\n", " | "));
+			}
 		}
 
 		// The private state of a scene object, as Unity's inspector shows it.

@@ -23,6 +23,7 @@ namespace Host
 			Engine.RegisterScene("Evolution", Evolution);
 			Engine.RegisterScene("InterstitialProxy", InterstitialProxy);
 			Engine.RegisterScene("QuarafenPlayer", QuarafenPlayer);
+			Engine.RegisterScene("QuarafenSample", QuarafenSample);
 
 			Engine.RegisterPrefab("Prefabs/Quarafen/Player360", () => Screen("Player360"));
 			Engine.RegisterPrefab("Prefabs/Quarafen/Player2d", () =>
@@ -30,6 +31,13 @@ namespace Host
 				GameObject player = new GameObject("Player2d");
 				Screen("Screen").transform.SetParent(player.transform, false);
 				return player;
+			});
+
+			Engine.RegisterPrefab("Prefabs/VisualEffects/AdObjectCollected", () =>
+			{
+				GameObject effect = new GameObject("AdObjectCollected");
+				effect.AddComponent<ParticleSystem>();
+				return effect;
 			});
 
 			Engine.RegisterPrefab("Prefabs/General/Prize", () =>
@@ -111,8 +119,7 @@ namespace Host
 			Create("UnityAnalyticsLogger", analytics).AddComponent<UnityAnalyticsLogger>();
 			analytics.AddComponent<AnalyticsManager>();
 
-			GameObject ads = Create("AdManager");
-			Engine.SetField(ads.AddComponent<Quarafen.Internal.AdManager>(), "m_serverUrl", AdServerUrl);
+			AdManager();
 
 			GameObject avatar = Create("Avatar");
 			avatar.AddComponent<Avatar>();
@@ -280,6 +287,18 @@ namespace Host
 			}
 			Engine.SetField(interstitialDisplay.AddComponent<HubInterstitialDisplay>(), "m_teleporter", interstitialTeleporter);
 
+			// The time machine's ad object floats above it, out of the line of sight to its teleporter.
+			Teleporter timeTeleporter = Teleporter("TimeMachineTeleporter", new Vector3(-4.5f, 0, -4));
+			GameObject timeMachine = Create("TimeMachine", null, new Vector3(-5.7f, 0, -5));
+			timeMachine.AddComponent<Animator>();
+			timeMachine.AddComponent<Light>();
+			GameObject adObject = Create("AdObject", timeMachine);
+			adObject.AddComponent<AdObjectController>();
+			GameObject timeMachineAd = Create("TimeMachineAd", Create("Visual", adObject));
+			timeMachineAd.transform.localScale = Vector3.one * 0.5f;
+			timeMachineAd.AddComponent<Quarafen.Interface.Object3dPlacement>().placementId = "time-machine";
+			Engine.SetField(timeMachine.AddComponent<TimeMachine>(), "m_teleporter", timeTeleporter);
+
 			GameObject rack = Create("ToyRack", null, new Vector3(-2, 0, 1));
 			for (int i = 0; i < 3; i++)
 			{
@@ -351,6 +370,7 @@ namespace Host
 			cta2d.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.05f);
 			cta2d.SetActive(false);
 			GameObject cta360 = Create("CtaButton360");
+			cta360.AddComponent<Rotator>();
 			GameObject cta360Button = Create("CtaButton", cta360, new Vector3(0, 1.0f, 2.5f));
 			cta360Button.AddComponent<Quarafen.Internal.CtaButton>();
 			cta360Button.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.2f, 0.05f);
@@ -369,6 +389,46 @@ namespace Host
 			launcher.cta360Button = cta360;
 			launcher.player360 = Resources.Load("Prefabs/Quarafen/Player360") as GameObject;
 			launcher.player2d = Resources.Load("Prefabs/Quarafen/Player2d") as GameObject;
+		}
+
+		// The SDK's sample: a gaze that presses what it rests on, a video placement, a 3D placement between
+		// the triggers that play and revolve them, and the SDK's debug console.
+		private static void QuarafenSample()
+		{
+			GameObject camera = Create("Camera", null, new Vector3(0, 1.6f, 0));
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>();
+			camera.AddComponent<AudioListener>();
+			SampleGazeSelection gaze = camera.AddComponent<SampleGazeSelection>();
+			gaze.reticle = Create("Reticle", camera, new Vector3(0, 0, 1)).AddComponent<Image>();
+			gaze.fillImage = Create("Fill", camera, new Vector3(0, 0, 1)).AddComponent<Image>();
+
+			AdManager();
+
+			Quarafen.Interface.InterstitialPlacement interstitial = Create("SampleInterstitial").AddComponent<Quarafen.Interface.InterstitialPlacement>();
+			interstitial.placementId = "sample-interstitial";
+			Quarafen.Interface.Object3dPlacement object3d = Create("SampleObject3d", null, new Vector3(0, 1.6f, 3)).AddComponent<Quarafen.Interface.Object3dPlacement>();
+			object3d.placementId = "sample-object3d";
+
+			GameObject interstitialTrigger = Create("InterstitialTrigger", null, new Vector3(-1.5f, 1.6f, 3), typeof(Button), typeof(BoxCollider));
+			interstitialTrigger.AddComponent<InterstitialSampleTrigger>().interstitialControl = interstitial;
+			GameObject revolveTrigger = Create("RevolveTrigger", null, new Vector3(1.5f, 1.6f, 3), typeof(Button), typeof(BoxCollider));
+			revolveTrigger.AddComponent<AdRevolveSampleTrigger>().object3dControl = object3d;
+			foreach (GameObject trigger in new[] { interstitialTrigger, revolveTrigger })
+			{
+				trigger.GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.4f, 0.05f);
+				trigger.GetComponent<SampleTrigger>().buttonText = Create("Text", trigger).AddComponent<Text>();
+			}
+
+			GameObject console = Create("DebugUi", null, default(Vector3), typeof(RectTransform));
+			Create("Text", console).AddComponent<Text>();
+			console.AddComponent<Quarafen.Internal.DebugUi>();
+		}
+
+		// The SDK's root, with the ad server it talks to.
+		private static void AdManager()
+		{
+			Engine.SetField(Create("AdManager").AddComponent<Quarafen.Internal.AdManager>(), "m_serverUrl", AdServerUrl);
 		}
 
 		private static GameObject Screen(string name)

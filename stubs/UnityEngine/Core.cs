@@ -75,6 +75,12 @@ namespace UnityEngine
 	public static class Screen
 	{
 		public static int sleepTimeout { get; set; }
+
+		// The headset's display, in pixels.
+		public static int height
+		{
+			get { return 1440; }
+		}
 	}
 
 	public static class Application
@@ -101,6 +107,19 @@ namespace UnityEngine
 		{
 			get { return SystemLanguage.English; }
 		}
+
+		// The network is taken to be there; a server that can't be reached fails on its own.
+		public static NetworkReachability internetReachability
+		{
+			get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
+	}
+
+	public enum NetworkReachability
+	{
+		NotReachable,
+		ReachableViaCarrierDataNetwork,
+		ReachableViaLocalAreaNetwork
 	}
 
 	public enum SystemLanguage
@@ -313,6 +332,8 @@ namespace UnityEngine
 			set { m_properties["_MainTex"] = value; }
 		}
 
+		public Shader shader { get; set; }
+
 		public void SetColor(string propertyName, Color value)
 		{
 			m_properties[propertyName] = value;
@@ -324,10 +345,78 @@ namespace UnityEngine
 		}
 	}
 
+	// A shader is known by its name only.
+	public class Shader : Object
+	{
+		public static Shader Find(string name)
+		{
+			return new Shader { name = name };
+		}
+	}
+
+	// A mesh is only its bounds here.
+	public class Mesh : Object
+	{
+		public Bounds bounds { get; set; }
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh { get; set; }
+	}
+
 	// No copy per renderer is made here: material and sharedMaterial are the same material.
 	public class Renderer : Component
 	{
 		private Material m_material;
+
+		public bool enabled { get; set; } = true;
+
+		public Material[] materials
+		{
+			get { return m_material != null ? new[] { m_material } : new Material[0]; }
+		}
+
+		// The world-space box around the mesh beside it; a point at its position with none.
+		public Bounds bounds
+		{
+			get
+			{
+				MeshFilter filter = GetComponent<MeshFilter>();
+				if (filter == null || filter.sharedMesh == null)
+				{
+					return new Bounds(transform.position, Vector3.zero);
+				}
+				Bounds local = filter.sharedMesh.bounds;
+				Bounds result = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
+				for (int corner = 0; corner < 8; corner++)
+				{
+					result.Encapsulate(transform.TransformPoint(new Vector3((corner & 1) == 0 ? local.min.x : local.max.x,
+						(corner & 2) == 0 ? local.min.y : local.max.y, (corner & 4) == 0 ? local.min.z : local.max.z)));
+				}
+				return result;
+			}
+		}
+
+		// Whether any enabled camera has it in view; nothing hides it behind something else.
+		public bool isVisible
+		{
+			get
+			{
+				if (!enabled || !gameObject.activeInHierarchy)
+				{
+					return false;
+				}
+				foreach (Camera camera in Object.FindObjectsOfType<Camera>())
+				{
+					if (camera.enabled && GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(camera), bounds))
+					{
+						return true;
+					}
+				}
+				return false;
+			}
+		}
 
 		public Material material
 		{
@@ -354,6 +443,8 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
+		public float fieldOfView { get; set; } = 60.0f;
+
 		public static Camera main
 		{
 			get
@@ -481,6 +572,76 @@ namespace UnityEngine
 		}
 	}
 
+	// A light: nothing is lit; it keeps its settings.
+	public class Light : Behaviour
+	{
+		public float intensity { get; set; } = 1.0f;
+	}
+
+	// The view of a camera as six planes facing inward: near 0.3, far 1000, and sides at half its field of
+	// view each way, one eye's square view.
+	public static class GeometryUtility
+	{
+		private const float NEAR = 0.3f;
+		private const float FAR = 1000.0f;
+
+		public static Plane[] CalculateFrustumPlanes(Camera camera)
+		{
+			Transform t = camera.transform;
+			float half = camera.fieldOfView * 0.5f * Mathf.Deg2Rad;
+			float cos = Mathf.Cos(half), sin = Mathf.Sin(half);
+			return new[]
+			{
+				new Plane(t.rotation * new Vector3(cos, 0, sin), t.position),
+				new Plane(t.rotation * new Vector3(-cos, 0, sin), t.position),
+				new Plane(t.rotation * new Vector3(0, cos, sin), t.position),
+				new Plane(t.rotation * new Vector3(0, -cos, sin), t.position),
+				new Plane(t.forward, t.position + t.forward * NEAR),
+				new Plane(-t.forward, t.position + t.forward * FAR)
+			};
+		}
+
+		// False when the box lies wholly behind any of the planes.
+		public static bool TestPlanesAABB(Plane[] planes, Bounds bounds)
+		{
+			foreach (Plane plane in planes)
+			{
+				Vector3 n = plane.normal, min = bounds.min, max = bounds.max;
+				Vector3 farthest = new Vector3(n.x >= 0 ? max.x : min.x, n.y >= 0 ? max.y : min.y, n.z >= 0 ? max.z : min.z);
+				if (plane.GetDistanceToPoint(farthest) < 0)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+	}
+
+	// An asset bundle downloaded from the ad server. Its bytes are not read: each model asked for by name is
+	// a blank one of that name, a mesh of unit bounds with a renderer, not in any scene until instantiated.
+	public class AssetBundle : Object
+	{
+		public static AssetBundle LoadFromMemory(byte[] binary)
+		{
+			return binary != null && binary.Length > 0 ? new AssetBundle() : null;
+		}
+
+		public T LoadAsset<T>(string name) where T : Object
+		{
+			if (typeof(T) != typeof(GameObject))
+			{
+				return null;
+			}
+			return (T)(Object)Engine.BuildPrefab(() =>
+			{
+				GameObject model = new GameObject(name);
+				model.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = name, bounds = new Bounds(Vector3.zero, Vector3.one) };
+				model.AddComponent<MeshRenderer>().material = new Material();
+				return model;
+			});
+		}
+	}
+
 	// Legacy animation component; clips are art and there are none.
 	public class Animation : Behaviour
 	{
@@ -539,6 +700,8 @@ namespace UnityEngine
 		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+		public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Vector3 scale) { }
 	}
 
 	public class Canvas : Behaviour

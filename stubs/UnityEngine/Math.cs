@@ -145,6 +145,15 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
+		// The rotation as an angle in degrees about a unit axis; the identity gives 0 about the x axis.
+		public void ToAngleAxis(out float angle, out Vector3 axis)
+		{
+			Quaternion q = w < 0 ? new Quaternion(-x, -y, -z, -w) : this;
+			float sine = (float)Math.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z);
+			angle = 2.0f * (float)Math.Atan2(sine, q.w) * Mathf.Rad2Deg;
+			axis = sine > 1e-6f ? new Vector3(q.x / sine, q.y / sine, q.z / sine) : Vector3.right;
+		}
+
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
 			float half = angle * Mathf.Deg2Rad * 0.5f;
@@ -279,6 +288,7 @@ namespace UnityEngine
 		public const float Rad2Deg = (float)(180.0 / Math.PI);
 		public const float Infinity = float.PositiveInfinity;
 		public const float PI = (float)Math.PI;
+		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
@@ -287,6 +297,8 @@ namespace UnityEngine
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static float Min(params float[] values) { float min = values[0]; foreach (float v in values) { min = v < min ? v : min; } return min; }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8); }
@@ -375,6 +387,68 @@ namespace UnityEngine
 		}
 	}
 
+	// An axis-aligned box.
+	public struct Bounds
+	{
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			this.center = center;
+			this.size = size;
+		}
+
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; }
+
+		public Vector3 extents
+		{
+			get { return size * 0.5f; }
+		}
+
+		public Vector3 min
+		{
+			get { return center - extents; }
+		}
+
+		public Vector3 max
+		{
+			get { return center + extents; }
+		}
+
+		// Grows to hold the other box too.
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.min);
+			Encapsulate(bounds.max);
+		}
+
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 low = min, high = max;
+			low = new Vector3(Math.Min(low.x, point.x), Math.Min(low.y, point.y), Math.Min(low.z, point.z));
+			high = new Vector3(Math.Max(high.x, point.x), Math.Max(high.y, point.y), Math.Max(high.z, point.z));
+			center = (low + high) * 0.5f;
+			size = high - low;
+		}
+	}
+
+	// A plane whose normal points to its positive side.
+	public struct Plane
+	{
+		public Plane(Vector3 inNormal, Vector3 inPoint)
+		{
+			normal = inNormal.normalized;
+			distance = -Vector3.Dot(normal, inPoint);
+		}
+
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+
+		public float GetDistanceToPoint(Vector3 point)
+		{
+			return Vector3.Dot(normal, point) + distance;
+		}
+	}
+
 	public struct Ray
 	{
 		public Ray(Vector3 origin, Vector3 direction)
@@ -404,7 +478,8 @@ namespace UnityEngine
 			{ "Bed", 10 },
 			{ "DebugFood", 11 },
 			{ "DebugToy", 12 },
-			{ "DebugPet", 13 }
+			{ "DebugPet", 13 },
+			{ "Quarafen", 14 }
 		};
 
 		public int value { get; set; }

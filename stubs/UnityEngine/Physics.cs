@@ -8,6 +8,13 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+
+		// The world-space box around the collider; a collider with no shape is a point at its position.
+		public virtual Bounds bounds
+		{
+			get { return new Bounds(transform.position, Vector3.zero); }
+		}
 
 		// Distance along the ray to the collider, or infinity.
 		internal virtual float Intersect(Ray ray)
@@ -26,6 +33,20 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
+
+		public override Bounds bounds
+		{
+			get
+			{
+				Bounds result = new Bounds(transform.TransformPoint(center), Vector3.zero);
+				for (int corner = 0; corner < 8; corner++)
+				{
+					Vector3 local = new Vector3((corner & 1) == 0 ? -0.5f : 0.5f, (corner & 2) == 0 ? -0.5f : 0.5f, (corner & 4) == 0 ? -0.5f : 0.5f);
+					result.Encapsulate(transform.TransformPoint(center + Vector3.Scale(local, size)));
+				}
+				return result;
+			}
+		}
 
 		internal override float Intersect(Ray ray)
 		{
@@ -67,6 +88,11 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
+
+		public override Bounds bounds
+		{
+			get { return new Bounds(transform.TransformPoint(center), Vector3.one * (2 * worldRadius)); }
+		}
 
 		// The radius in world units: scaled by the largest axis of the scale, as Unity.
 		private float worldRadius
@@ -123,6 +149,16 @@ namespace UnityEngine
 				}
 			}
 			return hitInfo.collider != null;
+		}
+
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		{
+			return Raycast(ray, out hitInfo, maxDistance, ~0);
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+		{
+			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, ~0);
 		}
 
 		// Unlimited distance, all layers.

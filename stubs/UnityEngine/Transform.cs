@@ -95,9 +95,27 @@ namespace UnityEngine
 			localRotation = localRotation * Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle));
 		}
 
+		public void Rotate(Vector3 eulers)
+		{
+			Rotate(eulers.x, eulers.y, eulers.z);
+		}
+
+		// Turns about the axis through the point, in world space: position and rotation both.
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			Quaternion turn = Quaternion.AngleAxis(angle, axis);
+			position = point + turn * (position - point);
+			rotation = turn * rotation;
+		}
+
 		public Vector3 forward
 		{
 			get { return rotation * Vector3.forward; }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
 		}
 
 		// Turns the forward axis toward the point, keeping up as near world up as it can; a point at the
@@ -153,9 +171,14 @@ namespace UnityEngine
 		}
 	}
 
-	// A transform laid out by the UI: only its size is kept here.
+	// A transform laid out by the UI: only its size is kept here, with no anchors stretching it.
 	public class RectTransform : Transform
 	{
 		public Vector2 sizeDelta { get; set; }
+
+		public Rect rect
+		{
+			get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); }
+		}
 	}
 }

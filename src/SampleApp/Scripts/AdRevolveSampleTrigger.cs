@@ -14,6 +14,7 @@ public class AdRevolveSampleTrigger : SampleTrigger
 
     public override void ButtonPressed()
     {
+        _activated = true;
         object3dControl.RevolveAd();
     }
 }

@@ -8,12 +8,16 @@ public enum EasingType
 	IN_OUT_QUADRATIC,
 	IN_CUBIC,
 	OUT_CUBIC,
-	IN_OUT_CUBIC
+	IN_OUT_CUBIC,
+	IN_BACK,
+	OUT_BACK
 }
 
 // Interpolates from one value to another over a duration, shaped by an easing curve.
 public static class Easing
 {
+	private const float BACK_OVERSHOOT = 1.70158f;
+
 	public static float Apply(float from, float to, float time, float duration, EasingType type)
 	{
 		return from + (to - from) * Evaluate(time, duration, type);
@@ -74,6 +78,13 @@ public static class Easing
 
 			case EasingType.IN_OUT_CUBIC:
 				return (t < 0.5f) ? 4.0f * t * t * t : 1.0f - 4.0f * (1.0f - t) * (1.0f - t) * (1.0f - t);
+
+			// Back: pulls back a little before setting off, or overshoots a little before settling.
+			case EasingType.IN_BACK:
+				return t * t * ((BACK_OVERSHOOT + 1.0f) * t - BACK_OVERSHOOT);
+
+			case EasingType.OUT_BACK:
+				return 1.0f + (t - 1.0f) * (t - 1.0f) * ((BACK_OVERSHOOT + 1.0f) * (t - 1.0f) + BACK_OVERSHOOT);
 
 			default:
 				return t;

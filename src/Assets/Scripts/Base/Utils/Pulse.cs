@@ -2,7 +2,8 @@ using UnityEngine;
 
 public enum PulseType
 {
-	SINE
+	SINE,
+	QUADRATIC
 }
 
 public enum PulseMode
@@ -18,10 +19,25 @@ public static class Pulse
 		return from + (to - from) * Evaluate(time, period, type, mode);
 	}
 
-	// Position 0..1 in the cycle: a sine ping-pong goes smoothly from 0 to 1 and back in one period.
+	public static Vector3 Apply(Vector3 from, Vector3 to, float time, float period, PulseType type, PulseMode mode)
+	{
+		return Vector3.LerpUnclamped(from, to, Evaluate(time, period, type, mode));
+	}
+
+	public static float Apply(float from, float to, float time, float period, PulseType type, PulseMode mode)
+	{
+		return from + (to - from) * Evaluate(time, period, type, mode);
+	}
+
+	// Position 0..1 in the cycle: a ping-pong goes smoothly from 0 to 1 and back in one period,
+	// along a sine or a quadratic ease in and out.
 	public static float Evaluate(float time, float period, PulseType type, PulseMode mode)
 	{
 		float t = (period > 0.0f) ? Mathf.PingPong(2.0f * time / period, 1.0f) : 1.0f;
+		if (type == PulseType.QUADRATIC)
+		{
+			return Easing.Evaluate(t, 1.0f, EasingType.IN_OUT_QUADRATIC);
+		}
 		return 0.5f - 0.5f * Mathf.Cos(t * Mathf.PI);
 	}
 }

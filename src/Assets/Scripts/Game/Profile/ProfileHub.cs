@@ -1,6 +1,6 @@
 using SimpleJSON;
 
-// The hub: where the player last stood and the food machine's choice.
+// The hub: where the player last stood, the food machine's choice and when the time machine's next ad is due.
 public class ProfileHub : ProfileEntry {
   public ProfileHub() : base() {
   }
@@ -12,6 +12,11 @@ public class ProfileHub : ProfileEntry {
 
   // The food selection machine's current item.
   public int foodSelectionMachine {
+    get; set;
+  }
+
+  // When the time machine may show its next ad object.
+  public System.DateTime nextAdTimestamp {
     get; set;
   }
 
@@ -27,6 +32,7 @@ public class ProfileHub : ProfileEntry {
   public override void Reset() {
     teleporterID = string.Empty;
     foodSelectionMachine = 0;
+    nextAdTimestamp = System.DateTime.MinValue;
   }
 
   public override void Load(JSONNode data, int version) {
@@ -36,12 +42,16 @@ public class ProfileHub : ProfileEntry {
     if(data["foodSelectionMachine"] != null) {
       foodSelectionMachine = data["foodSelectionMachine"].AsInt;
     }
+    if(data["nextAdTimestamp"] != null) {
+      nextAdTimestamp = DecodeDateTime(data["nextAdTimestamp"]);
+    }
   }
 
   public override JSONNode Save(System.DateTime timestamp = default(System.DateTime)) {
     JSONClass json = new JSONClass();
     json.Add("teleporterID", new JSONData(teleporterID));
     json.Add("foodSelectionMachine", new JSONData(foodSelectionMachine));
+    json.Add("nextAdTimestamp", EncodeDateTime(nextAdTimestamp));
     return json;
   }
 }

@@ -4,7 +4,8 @@ using UnityEngine.SceneManagement;
 
 namespace Quarafen.Internal {
 	// The SDK's root, kept across scenes: it validates with the ad server, keeps the placements and
-	// their ad units, loads units one at a time and hands a ready unit to the placement of its id.
+	// their ad units, loads video units one at a time and hands a ready unit to the placement of its id.
+	// 3D placements may not overlap; each id has a queue of its units, loading or ready.
 	public class AdManager : Singleton<AdManager> {
 		public enum AdManagerState {
 			Uninitialized,
@@ -25,6 +26,8 @@ namespace Quarafen.Internal {
 		private static Dictionary<string, List<InterstitialAdUnit>> s_readyInterstitialAdUnits = new Dictionary<string, List<InterstitialAdUnit>>();
 		private static Dictionary<string, PlacementAccessor> s_interstitialPlacements = new Dictionary<string, PlacementAccessor>();
 		private static List<string> s_pendingInterstitialIds = new List<string>();
+		private static List<Transform> s_object3dPlacements = new List<Transform>();
+		private static Dictionary<string, List<Object3dAdUnit>> s_object3dAdUnits = new Dictionary<string, List<Object3dAdUnit>>();
 
 		// The ad server's address: a setting of the scene.
 		[SerializeField]
@@ -144,6 +147,55 @@ namespace Quarafen.Internal {
 			if(s_interstitialPlacements.TryGetValue(placementId, out accessor)) {
 				accessor.HandleAdUnitReady(adUnit);
 			}
+		}
+
+		// Refuses a 3D placement whose box overlaps the box of another live one.
+		public static bool TryRegisterObject3dPlacement(Transform placement) {
+			s_object3dPlacements.RemoveAll(other => other == null);
+			foreach(Transform other in s_object3dPlacements) {
+				if(other != placement && Overlap(other, placement)) {
+					return false;
+				}
+			}
+			if(!s_object3dPlacements.Contains(placement)) {
+				s_object3dPlacements.Add(placement);
+			}
+			return true;
+		}
+
+		// Hands the placement a ready unit of its id, else starts loading one, unless one is loading already:
+		// that one goes to this placement when it is ready.
+		public static void RequestNextObject3dAdUnit(PlacementAccessor accessor) {
+			List<Object3dAdUnit> units;
+			if(!s_object3dAdUnits.TryGetValue(accessor.placementId, out units)) {
+				units = s_object3dAdUnits[accessor.placementId] = new List<Object3dAdUnit>();
+			}
+			units.RemoveAll(unit => unit.currentState == AdUnit.AdUnitState.Error);
+
+			Object3dAdUnit ready = units.Find(unit => unit.currentState == AdUnit.AdUnitState.Ready);
+			Object3dAdUnit loading = units.Find(unit => unit.currentState != AdUnit.AdUnitState.Ready);
+			if(ready != null) {
+				accessor.HandleAdUnitReady(ready);
+			}
+			else if(loading != null) {
+				loading.PlacementInScene = accessor;
+			}
+			else {
+				units.Add(new Object3dAdUnit(accessor));
+			}
+		}
+
+		public static void DequeueObject3dAdUnit(string placementId, Object3dAdUnit adUnit) {
+			List<Object3dAdUnit> units;
+			if(s_object3dAdUnits.TryGetValue(placementId, out units)) {
+				units.Remove(adUnit);
+			}
+		}
+
+		private static bool Overlap(Transform a, Transform b) {
+			Vector3 distance = a.position - b.position;
+			Vector3 reach = (a.localScale + b.localScale) * 0.5f;
+			return Mathf.Abs(distance.x) < reach.x && Mathf.Abs(distance.y) < reach.y && Mathf.Abs(distance.z) < reach.z;
 		}
 
 		// Whether a unit of that placement (of any, for null) is still loading.

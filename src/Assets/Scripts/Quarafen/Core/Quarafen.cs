@@ -1,6 +1,6 @@
 using Quarafen.Internal;
 
-// The SDK's public types: handlers and the kinds of ads, placements and VAST events.
+// The SDK's public types: handlers, the kinds of ads, placements and VAST events, and the layout choices.
 namespace Quarafen {
 	public delegate void GenericHandler();
 	public delegate void AdUnitReadyHandler(AdUnit adUnit);
@@ -18,6 +18,19 @@ namespace Quarafen {
 		None,
 		Interstitial,
 		Object3d
+	}
+
+	// Where a 3D ad model sits in its placement's box.
+	public enum Object3dAlignment {
+		Center,
+		Bottom
+	}
+
+	// Where the SDK's debug console is shown in front of the camera.
+	public enum DebugUIAnchor {
+		UpperCenter,
+		MiddleCenter,
+		BottomCenter
 	}
 
 	public enum VastEventType {

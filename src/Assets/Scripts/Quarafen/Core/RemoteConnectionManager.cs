@@ -5,14 +5,19 @@ using System.Net;
 using UnityEngine;
 
 namespace Quarafen.Internal {
-	// Talks to the ad server: validation, ad requests, and the measurement events, sent one at a time
-	// in the order submitted. Answers arrive on other threads and are handed to the main thread.
+	// Talks to the ad server: validation (with the gaze thresholds it sets), ad requests, 3D asset downloads,
+	// and the measurement events, sent one at a time in the order submitted. Answers arrive on other threads
+	// and are handed to the main thread.
 	public class RemoteConnectionManager : DependentSingleton<RemoteConnectionManager> {
 		private class Request {
 			public string url;
 			public string body;
 			public string description;
 		}
+
+		// The smallest size on screen, in pixels, and the least alignment of the gaze with a 3D ad for it to count as looked at.
+		public static float gazeMinSize;
+		public static float gazeMinDotProduct;
 
 		private string m_baseUrl;
 		private ConcurrentQueue<Action> m_mainThread = new ConcurrentQueue<Action>();
@@ -28,7 +33,14 @@ namespace Quarafen.Internal {
 
 		public void Validate(string baseUrl, Action<bool> done) {
 			m_baseUrl = (baseUrl ?? string.Empty).TrimEnd('/');
-			Get(m_baseUrl + "/validate", (answer, error) => done(error == null));
+			Get(m_baseUrl + "/validate", (answer, error) => {
+				if(error == null) {
+					QuarafenJson.Validation validation = JsonUtility.FromJson<QuarafenJson.Validation>(QuarafenUtils.ConvertDashToCamelCase(answer));
+					gazeMinSize = validation.gazeMinSize;
+					gazeMinDotProduct = validation.gazeMinDotProduct;
+				}
+				done(error == null);
+			});
 		}
 
 		public void SubmitAdUnitDataRequest(AdUnit adUnit) {
@@ -55,6 +67,22 @@ namespace Quarafen.Internal {
 			});
 		}
 
+		// Downloads a 3D ad's asset bundle and hands on its model, or null if either fails.
+		public void SubmitPrefabDownload(string adId, string url, Action<GameObject> done) {
+			WebClient client = new WebClient();
+			client.DownloadDataCompleted += (sender, args) => m_mainThread.Enqueue(() => {
+				client.Dispose();
+				if(args.Error != null) {
+					QuarafenLogger.LogWarning("Unable to download the asset at " + url + ": " + args.Error.Message);
+					done(null);
+					return;
+				}
+				AssetBundle bundle = AssetBundle.LoadFromMemory(args.Result);
+				done(bundle != null ? bundle.LoadAsset<GameObject>(adId) : null);
+			});
+			client.DownloadDataAsync(new Uri(url));
+		}
+
 		public static void SubmitRemoteEvent(RemoteEventData remoteEvent) {
 			Instance.Enqueue(new Request { url = Instance.m_baseUrl + remoteEvent.destinationUrlSuffix, body = remoteEvent.Json, description = "event " + remoteEvent.destinationUrlSuffix + " " + remoteEvent.Json });
 		}
@@ -74,6 +102,9 @@ namespace Quarafen.Internal {
 		private static void Drop(AdUnit adUnit) {
 			if(adUnit.currentState == AdUnit.AdUnitState.AcquiringData && adUnit is InterstitialAdUnit) {
 				AdManager.UnregisterInterstitialAdUnit((InterstitialAdUnit)adUnit);
+			}
+			else if(adUnit.currentState == AdUnit.AdUnitState.AcquiringData && adUnit is Object3dAdUnit) {
+				AdManager.DequeueObject3dAdUnit(adUnit.PlacementId, (Object3dAdUnit)adUnit);
 			}
 		}
 
