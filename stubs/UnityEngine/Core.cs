@@ -387,14 +387,7 @@ namespace UnityEngine
 				{
 					return new Bounds(transform.position, Vector3.zero);
 				}
-				Bounds local = filter.sharedMesh.bounds;
-				Bounds result = new Bounds(transform.TransformPoint(local.center), Vector3.zero);
-				for (int corner = 0; corner < 8; corner++)
-				{
-					result.Encapsulate(transform.TransformPoint(new Vector3((corner & 1) == 0 ? local.min.x : local.max.x,
-						(corner & 2) == 0 ? local.min.y : local.max.y, (corner & 4) == 0 ? local.min.z : local.max.z)));
-				}
-				return result;
+				return transform.TransformBounds(filter.sharedMesh.bounds);
 			}
 		}
 

@@ -36,16 +36,7 @@ namespace UnityEngine
 
 		public override Bounds bounds
 		{
-			get
-			{
-				Bounds result = new Bounds(transform.TransformPoint(center), Vector3.zero);
-				for (int corner = 0; corner < 8; corner++)
-				{
-					Vector3 local = new Vector3((corner & 1) == 0 ? -0.5f : 0.5f, (corner & 2) == 0 ? -0.5f : 0.5f, (corner & 4) == 0 ? -0.5f : 0.5f);
-					result.Encapsulate(transform.TransformPoint(center + Vector3.Scale(local, size)));
-				}
-				return result;
-			}
+			get { return transform.TransformBounds(new Bounds(center, size)); }
 		}
 
 		internal override float Intersect(Ray ray)

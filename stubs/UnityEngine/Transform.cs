@@ -139,6 +139,18 @@ namespace UnityEngine
 			return position + rotation * Vector3.Scale(lossyScale, point);
 		}
 
+		// The world-space box around a box in local space.
+		internal Bounds TransformBounds(Bounds local)
+		{
+			Bounds result = new Bounds(TransformPoint(local.center), Vector3.zero);
+			for (int corner = 0; corner < 8; corner++)
+			{
+				result.Encapsulate(TransformPoint(new Vector3((corner & 1) == 0 ? local.min.x : local.max.x,
+					(corner & 2) == 0 ? local.min.y : local.max.y, (corner & 4) == 0 ? local.min.z : local.max.z)));
+			}
+			return result;
+		}
+
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
 			Vector3 local = Quaternion.Inverse(rotation) * (point - position);
