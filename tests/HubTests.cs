@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Xml;
 using SimpleJSON;
+using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 
 namespace Tests
@@ -233,6 +239,162 @@ namespace Tests
 				JSONNode profile = JSONNode.Parse(File.ReadAllText(run.profilePath));
 				Assert.Equal(0, profile["foodItems"]["fish"].AsInt);
 				Assert.True(profile["progressGates"]["food-selection-machine"].AsBool);
+			}
+		}
+	}
+
+	// The pet's states on their own, driven as the animation clips' events drive them in the game.
+	[Collection("Game statics")]
+	public class HubPetStateRuleTests
+	{
+		private class Other : State<HubPet>
+		{
+			private readonly string m_id;
+			public Other(string id) { m_id = id; }
+			public override string id { get { return m_id; } }
+		}
+
+		private class Turning : HubPetState
+		{
+			public override string id { get { return "turning"; } }
+			public void Turn(Vector3 pos) { RotateToward(pos, 1.0f); }
+			protected override void OnUpdate(float dt) { }
+		}
+
+		// The tested state, the others standing in for the rest.
+		private class Machine : StateMachine<HubPet>
+		{
+			public static HubPetState tested;
+			public Machine(HubPet pet, object param) : base(pet, tested.id, param) { }
+
+			protected override void CreateStates()
+			{
+				AddState(tested);
+				foreach (string id in new[] { "roaming", "moving", "fetching" })
+				{
+					if (id != tested.id)
+					{
+						AddState(new Other(id));
+					}
+				}
+			}
+
+			public string current
+			{
+				get { return ((State<HubPet>)typeof(StateMachine<HubPet>).GetField("m_current", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this)).id; }
+			}
+		}
+
+		private static HubPet Pet()
+		{
+			Config.instance.Load("XML/Config.xml");
+			GameObject go = new GameObject("HubPet");
+			go.AddComponent<NavMeshAgent>();
+			go.AddComponent<Animator>();
+			HubPet pet = go.AddComponent<HubPet>();
+			PetAnimation animation = go.AddComponent<PetAnimation>();
+			animation.Init(0);
+			PetVisual visual = go.AddComponent<PetVisual>();
+			Engine.SetField(visual, "m_toyLocator", new GameObject("ToyLocator").transform);
+			Engine.SetField(pet, "m_animation", animation);
+			Engine.SetField(pet, "m_visual", visual);
+			return pet;
+		}
+
+		private static Toy Ball()
+		{
+			XmlDocument xml = new XmlDocument();
+			xml.LoadXml("<Toy id=\"ball\" playHappiness=\"5\" throwHappiness=\"10\"/>");
+			GameObject go = new GameObject("Ball");
+			go.AddComponent<Rigidbody>();
+			go.AddComponent<SphereCollider>();
+			Toy toy = go.AddComponent<Toy>();
+			toy.Init(new ToyProperties(xml.DocumentElement));
+			return toy;
+		}
+
+		private static void SetState(object state, string substate)
+		{
+			MethodInfo set = state.GetType().GetMethod("SetState", BindingFlags.Instance | BindingFlags.NonPublic);
+			set.Invoke(state, new[] { Enum.Parse(set.GetParameters()[0].ParameterType, substate) });
+		}
+
+		[Fact]
+		public void PetTurnsTowardARaisedTargetOnTheGround()
+		{
+			HubPet pet = Pet();
+			Turning turning = new Turning();
+			turning.Init(null, pet);
+			turning.Turn(new Vector3(0, 2, 2));
+			Assert.Equal(0.0f, pet.transform.forward.y, 3);
+			UnityEngine.Object.DestroyImmediate(pet.gameObject);
+		}
+
+		[Fact]
+		public void RoamingPetWithALonePointOfInterestGoesOnRoaming()
+		{
+			HubPet pet = Pet();
+			Profile.instance.pet.hunger = 0.9f;
+			GameObject point = new GameObject("PointOfInterest") { tag = "PointOfInterest" };
+			Machine.tested = new HubPetStateRoaming();
+			Machine machine = new Machine(pet, null);
+			Assert.True(Task.Run(() => SetState(Machine.tested, "MOVING")).Wait(5000), "the pet picks its next point");
+			machine.Dispose();
+			UnityEngine.Object.DestroyImmediate(point);
+			UnityEngine.Object.DestroyImmediate(pet.gameObject);
+		}
+
+		[Fact]
+		public void PlayingPetAwardsTheToysHappinessThenPicksWhatToDoNext()
+		{
+			HubPet pet = Pet();
+			Toy ball = Ball();
+			Profile.instance.pet.happiness = 0.5f;
+			HubPetStatePlaying playing = new HubPetStatePlaying();
+			Machine.tested = playing;
+			Machine machine = new Machine(pet, ball);
+			Dictionary<string, float> chances = (Dictionary<string, float>)typeof(HubPetStatePlaying).GetField("m_nextStateProbabilities", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(playing);
+			chances.Clear();
+			chances.Add("fetching", 1.0f);
+
+			pet.petAnimation.AnimationEvent("grab");
+			SetState(playing, "THROWING_TOY");
+			pet.petAnimation.AnimationEvent("throw");
+			SetState(playing, "HAPPY_ANIMATION");
+			Assert.Equal(0.55f, Profile.instance.pet.happiness, 3);
+			SetState(playing, "DONE");
+			Assert.Equal("moving", machine.current);
+
+			machine.Dispose();
+			UnityEngine.Object.DestroyImmediate(ball.gameObject);
+			UnityEngine.Object.DestroyImmediate(pet.gameObject);
+		}
+
+		[Fact]
+		public void FetchingPetBlockedOnItsWayBackDropsTheToy()
+		{
+			HubPet pet = Pet();
+			Toy ball = Ball();
+			GameObject camera = new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
+			GameObject avatar = new GameObject("Avatar");
+			avatar.transform.position = new Vector3(0, 0, 10);
+			new GameObject("InteractionLocator").transform.SetParent(avatar.transform, false);
+			avatar.AddComponent<Avatar>();
+			Machine.tested = new HubPetStateFetching();
+			Machine machine = new Machine(pet, ball);
+
+			SetState(Machine.tested, "PICKING_UP_TOY");
+			pet.petAnimation.AnimationEvent("grab");
+			Assert.True(ball.attached);
+			SetState(Machine.tested, "MOVING_TO_AVATAR");
+			machine.Update(4.0f);
+			Assert.Equal("roaming", machine.current);
+			Assert.False(ball.attached, "the toy is dropped");
+
+			machine.Dispose();
+			foreach (GameObject go in new[] { ball.gameObject, pet.gameObject, camera, avatar })
+			{
+				UnityEngine.Object.DestroyImmediate(go);
 			}
 		}
 	}

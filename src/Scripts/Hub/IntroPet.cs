@@ -127,7 +127,7 @@ public class IntroPet : MonoBehaviour
                 break;
 
             case State.ROAMING_MOVING:
-                if (m_navMeshAgent.remainingDistance <= m_navMeshAgent.stoppingDistance || !m_navMeshAgent.hasPath)
+                if (!m_navMeshAgent.pathPending && (m_navMeshAgent.remainingDistance <= m_navMeshAgent.stoppingDistance || !m_navMeshAgent.hasPath))
                 {
                     SetState(State.ROAMING_IDLE);
                 }
@@ -182,7 +182,7 @@ public class IntroPet : MonoBehaviour
     {
                 Vector3 dir = pos - transform.position;
                 
-                pos.z = 0;
+                dir.y = 0;
 
                 Quaternion direction = Quaternion.LookRotation(dir);
                 transform.rotation = Quaternion.Slerp(transform.rotation, direction, speed);
@@ -246,7 +246,7 @@ public class IntroPet : MonoBehaviour
                 do
                 {
                     poi = m_pointsOfInterest[UnityEngine.Random.Range(0, m_pointsOfInterest.Length)].transform.position;
-                } while (Vector3.Distance(poi, transform.position) < 2.0f);
+                } while (m_pointsOfInterest.Length > 1 && Vector3.Distance(poi, transform.position) < 2.0f);
 
                 m_animation.CrossFade("Idle", 0.25f);
                 MoveTo(poi, run: (UnityEngine.Random.value > 0.75f));

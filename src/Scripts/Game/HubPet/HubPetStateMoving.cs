@@ -67,8 +67,8 @@ public class HubPetStateMoving : HubPetState
 			case State.RUNNING: {
 				// If target has moved no matter the minimum duration, update destination
 				if(Vector3.Distance(m_target.position, m_prevTargetPosition) >= Config.instance.GetValue<float>("HubPet.Moving.TargetMovementDistanceThreshold")) {
-					m_prevTargetPosition = m_target.position + m_target.forward * m_targetRadius;
-					m_actor.navMeshAgent.destination = m_target.position;
+					m_prevTargetPosition = m_target.position;
+					m_actor.navMeshAgent.destination = m_target.position + m_target.forward * m_targetRadius;
 				}
 
 				// Check end conditions

@@ -122,6 +122,8 @@ public class HubPetStatePlaying : HubPetState
 			} break;
 
 			case State.HAPPY_ANIMATION: {
+				m_actor.petAnimation.CrossFade("Happy", 0.25f);
+
 				if (m_toy != null)
 				{
 					Profile.instance.pet.happiness += m_toy.properties.playHappiness;
@@ -192,7 +194,7 @@ public class HubPetStatePlaying : HubPetState
 	/// </summary>
 	/// <param name="_toy">The selected toy.</param>
 	private void Toy_OnSelected(Toy _toy) {
-		if (m_toy != _toy) {
+		if (m_toy != _toy || m_state != State.PICKING_UP_TOY) {
             if (m_state == State.PICKING_UP_TOY)
             {
                 m_toy.Detach();
@@ -209,7 +211,7 @@ public class HubPetStatePlaying : HubPetState
 	/// </summary>
 	/// <param name="_toy">The thrown toy.</param>
 	private void Toy_OnThrown(Toy _toy) {
-		if (m_toy != _toy) {
+		if (m_toy != _toy || m_state != State.PICKING_UP_TOY) {
             if (m_state == State.PICKING_UP_TOY)
             {
                 m_toy.Detach();
@@ -276,7 +278,6 @@ public class HubPetStatePlaying : HubPetState
 			// Throw ball
 			case State.THROWING_TOY: {
 				m_toy.Detach((Config.instance.GetValue<float>("HubPet.Playing.ToyDetachForce") * m_actor.transform.forward), Config.instance.GetValue<Vector3>("HubPet.Playing.ToyDetachTorque"));
-				m_toy = null;	// abandon ownership of the toy
 			} break;
 		}
 	}

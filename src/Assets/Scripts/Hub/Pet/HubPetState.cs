@@ -284,7 +284,7 @@ public abstract class HubPetState : State<HubPet>
     {
         Vector3 vec = pos - m_actor.transform.position;
 
-        pos.z = 0.0f;
+        vec.y = 0.0f;
 
         Quaternion rot = Quaternion.LookRotation(vec);
 

@@ -99,8 +99,8 @@ public class HubPetStateFetching : HubPetState
             {
                 if (Vector3.Distance(Avatar.instance.interactionLocator.position, m_prevAvatarPosition) >= Config.instance.GetValue<float>("HubPet.Moving.TargetMovementDistanceThreshold"))
                 {
-                    m_prevAvatarPosition = Avatar.instance.interactionLocator.position + Avatar.instance.interactionLocator.forward * m_avatarRadius;
-                    m_actor.navMeshAgent.destination = Avatar.instance.interactionLocator.position;
+                    m_prevAvatarPosition = Avatar.instance.interactionLocator.position;
+                    m_actor.navMeshAgent.destination = Avatar.instance.interactionLocator.position + Avatar.instance.interactionLocator.forward * m_avatarRadius;
                 }
 
                 if (!m_actor.navMeshAgent.pathPending && m_actor.navMeshAgent.remainingDistance <= m_actor.navMeshAgent.stoppingDistance + m_avatarRadius)
@@ -114,6 +114,8 @@ public class HubPetStateFetching : HubPetState
                     if (m_movementStoppedTimer >= Config.instance.GetValue<float>("HubPet.Fetching.MovementTimeout"))
                     {
                         // timed out
+
+                        m_toy.Detach();
 
                         m_stateMachine.Enqueue("roaming");
                         m_stateMachine.Dequeue();

@@ -327,7 +327,7 @@ public class HubPetStateRoaming : HubPetState
           {
             pointOfInterest = m_pointsOfInterest[Random.Range(0, m_pointsOfInterest.Length)];
           }
-          while (pointOfInterest == m_currentPointOfInterest);
+          while (pointOfInterest == m_currentPointOfInterest && m_pointsOfInterest.Length > 1);
         }
 
         // Set POI
