@@ -57,8 +57,10 @@ public class MusicManager : ManagerBase
         {
             document = XMLHelper.LoadResource(PATH);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.LogWarningFormat("Failed to load music definitions from '{0}' ({1})", PATH, e.Message);
+
             return;
         }
 
@@ -145,6 +147,7 @@ public class MusicManager : ManagerBase
 
         if(m_currentTrack != null)
         {
+            m_currentTrack.volume = m_masterVolume * m_masterVolumeModifier;
             m_currentTrack.Play();
         }
     }

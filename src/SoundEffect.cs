@@ -51,12 +51,12 @@ public class SoundEffect : MonoBehaviour
 
 		if(m_source == null || m_source.clip == null || !m_source.isPlaying)
 		{
+			Stop();
+
 			if(m_callback != null)
 			{
 				m_callback(this);
 			}
-
-			Stop();
 		}
 	}
 

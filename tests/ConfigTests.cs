@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Xml;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,16 @@ namespace Tests
 			Assert.Null(Config.instance.GetArray<float>("Pet.Motion.Speed"));
 			Assert.Equal(3, Config.instance.GetValue<int>("Count"));
 			Assert.False(Config.instance.Load("Tests/Missing.xml"));
+		}
+
+		[Fact]
+		public void ChildColoursAreReadAsAttributeColoursAre()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<Item colour=\"255,0,51\"><Colour>255,0,51</Colour><Tint>0,0,51,255</Tint></Item>");
+			Assert.Equal(XMLHelper.GetAttributeColor(doc.DocumentElement, "colour").r, XMLHelper.GetChildColor(doc.DocumentElement, "Colour").r);
+			Assert.Equal(0.2f, XMLHelper.GetChildColor(doc.DocumentElement, "Tint").b, 3);
+			Assert.Equal(1.0f, XMLHelper.GetChildColor(doc.DocumentElement, "Tint").a);
 		}
 	}
 }

@@ -19,8 +19,27 @@ namespace Tests
 			Assert.NotNull(sounds.Play("teleport"));
 
 			first.Stop();
-			Assert.NotNull(sounds.Play("pet-footstep", Vector3.zero, null, true));
+			SoundEffect next = null;
+			SoundEffect footstep = sounds.Play("pet-footstep", Vector3.zero, null, false, false, 1, 1, effect => next = sounds.Play("pet-footstep"));
+			Assert.NotNull(footstep);
 			Assert.Null(sounds.Play("no-such-sound"));
+
+			footstep.GetComponent<AudioSource>().Stop();
+			footstep.Update();
+			Assert.NotNull(next);
+		}
+
+		[Fact]
+		public void MusicPlaysAtItsVolumeAfterAStop()
+		{
+			Assert.True(Config.instance.Load());
+			MusicManager music = new GameObject("MusicManager").AddComponent<MusicManager>();
+			music.Init();
+			music.volume = 1.0f;
+
+			music.Stop();
+			music.Play("intro");
+			Assert.Equal(0.6f, music.transform.Find("intro").GetComponent<AudioSource>().volume, 3);
 		}
 	}
 }

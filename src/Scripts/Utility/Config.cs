@@ -71,7 +71,7 @@ public sealed class Config
 	//私有的配置构造函数
 	private Config()
 	{
-
+		Reset();
 	}
 
 	/// <summary>
@@ -220,7 +220,7 @@ public sealed class Config
         XmlDocument xmlDoc = new XmlDocument();
         try
         {
-            xmlDoc.LoadXml(text);
+            xmlDoc.Load(XmlReader.Create(new System.IO.StringReader(text), new XmlReaderSettings { IgnoreComments = true }));
         }
         catch (Exception)
         {
@@ -276,7 +276,7 @@ public sealed class Config
                 continue;
             if (string.IsNullOrEmpty(entryNode.Attributes["name"].Value))
                 continue;
-            if (string.IsNullOrEmpty(entryNode.Attributes["value"].Value) && entryNode.Attributes["type"].Value != "string")
+            if (string.IsNullOrEmpty(entryNode.Attributes["value"].Value) && Utils.NormalizedString(entryNode.Attributes["type"].Value) != "string")
                 continue;
 
             try

@@ -27,8 +27,10 @@ public class ToyManager : ManagerBase
 		{
 			data = XMLHelper.LoadResource(XML_PATH);
 		}
-		catch (Exception)
+		catch (Exception e)
 		{
+			Debug.LogWarningFormat("Failed to load toy definitions from '{0}' ({1})", XML_PATH, e.Message);
+
 			return;
 		}
 
@@ -61,7 +63,10 @@ public class ToyManager : ManagerBase
 		{
 			Toy toy = Toy.Create(m_propertiesByID[id], transform, position, rotation);
 			
-			m_toys.Add(toy);
+			if (toy != null)
+			{
+				m_toys.Add(toy);
+			}
 			
 			return toy;
 		}
@@ -80,6 +85,11 @@ public class ToyManager : ManagerBase
 			if (m_propertiesByID.ContainsKey(kvp.Key))
 			{
 				Toy toy = Toy.Create(m_propertiesByID[kvp.Key], transform, kvp.Value.position, kvp.Value.rotation);
+
+				if (toy == null)
+				{
+					continue;
+				}
 
 				m_toys.Add(toy);
 

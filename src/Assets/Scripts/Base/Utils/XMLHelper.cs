@@ -14,8 +14,10 @@ public class XMLHelper
 		var settings = new XmlReaderSettings();
 		settings.IgnoreComments = true;
 		settings.IgnoreWhitespace = true;
-		var reader = XmlReader.Create(filename, settings);
-		doc.Load(reader);
+		using (var reader = XmlReader.Create(filename, settings))
+		{
+			doc.Load(reader);
+		}
 
 		return doc;
 	}
@@ -183,7 +185,10 @@ public class XMLHelper
 		{
 			DateTime dt = defaultValue;
 
-			DateTime.TryParse(node.Attributes[name].Value, out dt);
+			if (!DateTime.TryParse(node.Attributes[name].Value, out dt))
+			{
+				return defaultValue;
+			}
 			dt = DateTime.SpecifyKind(dt, DateTimeKind.Utc);
 
 			return dt;
@@ -317,17 +322,17 @@ public class XMLHelper
 				if (values.Length == 3)
 				{
 					return new UnityEngine.Color(
-						int.Parse(values[0], CultureInfo.InvariantCulture),
-						int.Parse(values[1], CultureInfo.InvariantCulture),
-						int.Parse(values[2], CultureInfo.InvariantCulture));
+						int.Parse(values[0], CultureInfo.InvariantCulture) / 255f,
+						int.Parse(values[1], CultureInfo.InvariantCulture) / 255f,
+						int.Parse(values[2], CultureInfo.InvariantCulture) / 255f);
 				}
 				else if (values.Length == 4)
 				{
 					return new UnityEngine.Color(
-						int.Parse(values[0], CultureInfo.InvariantCulture),
-						int.Parse(values[1], CultureInfo.InvariantCulture),
-						int.Parse(values[2]),
-						int.Parse(values[3], CultureInfo.InvariantCulture));
+						int.Parse(values[0], CultureInfo.InvariantCulture) / 255f,
+						int.Parse(values[1], CultureInfo.InvariantCulture) / 255f,
+						int.Parse(values[2], CultureInfo.InvariantCulture) / 255f,
+						int.Parse(values[3], CultureInfo.InvariantCulture) / 255f);
 				}
 				return defaultValue;
 			}
@@ -344,7 +349,10 @@ public class XMLHelper
 			{
 				DateTime dt = defaultValue;
 
-				DateTime.TryParse(child.InnerText, out dt);
+				if (!DateTime.TryParse(child.InnerText, out dt))
+				{
+					return defaultValue;
+				}
 
 				return dt;
 			}

@@ -46,8 +46,9 @@ public class RewardManager : ManagerBase {
       try {
         subDoc = XMLHelper.LoadResource(path);
       }
-      catch(System.Exception) {
-        return;
+      catch(System.Exception ex) {
+        Debug.LogWarningFormat("Failed to load rewards from '{0}' ({1})", path, ex.Message);
+        continue;
       }
 
       XmlNodeList rewardNodes = subDoc.SelectNodes("Rewards/Reward");

@@ -2,9 +2,9 @@ using Quarafen.Internal;
 using UnityEngine;
 
 namespace Quarafen.Internal {
+    #if UNITY_ANDROID
     public class AndroidNotification : INotification 
     {
-        #if UNITY_ANDROID
         private static int UNIQUE_NOTIFICATION_ID = 0;
 
         public void SendNotification(string title, string message, string url)
@@ -16,6 +16,6 @@ namespace Quarafen.Internal {
             AndroidJavaClass notificationHelper = new AndroidJavaClass("io.quarafen.notificationhelper.NotificationHelper");
             notificationHelper.CallStatic("SendNotification", currentActivity, UNIQUE_NOTIFICATION_ID++, title, message, url, ljName);
         }
-        #endif
     }
+    #endif
 }
