@@ -50,6 +50,10 @@ public class RewardManager : ManagerBase {
         Debug.LogWarningFormat("Failed to load rewards from '{0}' ({1})", path, ex.Message);
         continue;
       }
+      if(subDoc == null) {
+        Debug.LogWarningFormat("Failed to load rewards from '{0}'", path);
+        continue;
+      }
 
       XmlNodeList rewardNodes = subDoc.SelectNodes("Rewards/Reward");
       foreach(XmlNode rewardNode in rewardNodes) {
