@@ -120,9 +120,10 @@ namespace Tests
 		}
 
 		[Theory]
-		[InlineData(Object3dAlignment.Center, 0.0f)]
-		[InlineData(Object3dAlignment.Bottom, -0.375f)]
-		public void AModelIsScaledIntoItsBoxAndAligned(Object3dAlignment alignment, float centerOffsetY)
+		[InlineData(Object3dAlignment.Center, 0.0f, false)]
+		[InlineData(Object3dAlignment.Bottom, -0.375f, false)]
+		[InlineData(Object3dAlignment.Center, 0.0f, true)]
+		public void AModelIsScaledIntoItsBoxAndAligned(Object3dAlignment alignment, float centerOffsetY, bool skinned)
 		{
 			GameObject camera = new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
 			Transform box = Box(new Vector3(200, 2, 0), new Vector3(0.5f, 1, 2));
@@ -135,10 +136,17 @@ namespace Tests
 			Set(placement, "tracker", tracker);
 			Set(placement, "contentContainer", contents);
 
-			// A model 2 x 1 x 4 whose mesh sits above its origin: the width limits it to a quarter.
+			// A model 2 x 1 x 4 whose mesh sits clear above its origin: the width limits it to a quarter.
 			GameObject model = new GameObject("Model");
-			model.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0, 0.5f, 0), new Vector3(2, 1, 4)) };
+			model.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0, 1, 0), new Vector3(2, 1, 4)) };
 			model.AddComponent<MeshRenderer>().material = new Material();
+			if (skinned)
+			{
+				// A skinned part inside the same box.
+				SkinnedMeshRenderer skin = new GameObject("Skin").AddComponent<SkinnedMeshRenderer>();
+				skin.sharedMesh = model.GetComponent<MeshFilter>().sharedMesh;
+				skin.transform.SetParent(model.transform, false);
+			}
 			Object3dAdUnit unit = (Object3dAdUnit)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Object3dAdUnit));
 			typeof(Object3dAdUnit).GetField("_prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, model);
 			typeof(Object3dPlacement).GetMethod("ActivateAdUnit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(placement, new object[] { unit });

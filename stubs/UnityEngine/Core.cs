@@ -428,6 +428,12 @@ namespace UnityEngine
 	{
 	}
 
+	// A skinned renderer keeps its own mesh, with no mesh filter beside it.
+	public class SkinnedMeshRenderer : Renderer
+	{
+		public Mesh sharedMesh { get; set; }
+	}
+
 	// 3D text: nothing is drawn; it keeps its colour.
 	public class TextMesh : Component
 	{

@@ -33,6 +33,11 @@ public class SampleGazeSelection : MonoBehaviour
             // Only if is different new one. May be the same so don't bother
             if (_trigger == null || hit.collider.gameObject != _trigger.gameObject)
             {
+                if (_trigger != null)
+                {
+                    _trigger.Reset();
+                }
+                _elapsedGazeTime = 0f;
                 _trigger = hit.collider.gameObject.GetComponent<SampleTrigger>();
             }
         }

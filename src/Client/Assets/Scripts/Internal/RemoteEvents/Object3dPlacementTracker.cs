@@ -74,7 +74,7 @@ namespace Quarafen.Internal
             foreach(var renderer in renderers)
             {
                 var size = Mathf.Max(renderer.bounds.size.x,renderer.bounds.size.y);
-                size = Mathf.Max(size,unfilledCollider.bounds.size.z);
+                size = Mathf.Max(size,renderer.bounds.size.z);
                 if(size > maxSize)
                 {
                     maxSize = size;

@@ -154,15 +154,17 @@ namespace Quarafen.Interface
 			var rendererGameObjs = activeAdUnitModel.GetComponentsInChildren<Renderer>();
 
 			var bounds = new Bounds();
-			foreach (MeshRenderer renderer in rendererGameObjs)
+			var hasBounds = false;
+			foreach (Renderer renderer in rendererGameObjs)
 			{
 				var gameObj = renderer.gameObject;
 
 				var meshFilter = gameObj.GetComponent<MeshFilter>();
+				var sharedMesh = renderer is SkinnedMeshRenderer ? ((SkinnedMeshRenderer)renderer).sharedMesh : meshFilter != null ? meshFilter.sharedMesh : null;
 
-				if (meshFilter.sharedMesh == null)
+				if (sharedMesh == null)
 				{
-					QuarafenLogger.LogError(string.Format("[{0}] has null sharedMesh for gameObject [{1}]", adUnit.Prefab.name, meshFilter.gameObject.name));
+					QuarafenLogger.LogError(string.Format("[{0}] has null sharedMesh for gameObject [{1}]", adUnit.Prefab.name, gameObj.name));
 					continue;
 				}
 
@@ -171,13 +173,21 @@ namespace Quarafen.Interface
 					material.shader = Shader.Find("Legacy Shaders/Diffuse");
 				}
 
-				var assetBounds = meshFilter.sharedMesh.bounds;
+				var assetBounds = sharedMesh.bounds;
 
-				bounds.Encapsulate(assetBounds);
+				if (hasBounds)
+				{
+					bounds.Encapsulate(assetBounds);
+				}
+				else
+				{
+					bounds = assetBounds;
+					hasBounds = true;
+				}
 
 				if ((assetBounds.max - assetBounds.min).magnitude <= Mathf.Epsilon)
 				{
-					QuarafenLogger.LogError(string.Format("[{0}] has mesh [{1}] with no bounds! Check asset.", adUnit.Prefab.name, meshFilter.gameObject.name));
+					QuarafenLogger.LogError(string.Format("[{0}] has mesh [{1}] with no bounds! Check asset.", adUnit.Prefab.name, gameObj.name));
 				}
 			}
 
@@ -250,6 +260,13 @@ namespace Quarafen.Interface
 		{
 			if(activeAdUnitModel != null)
 			{
+				foreach (var renderer in activeAdUnitModel.GetComponentsInChildren<Renderer>(true))
+				{
+					foreach (var material in renderer.materials)
+					{
+						Destroy(material);
+					}
+				}
 				Destroy(activeAdUnitModel);
 				activeAdUnitModel = null;
 			}
