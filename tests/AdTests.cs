@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Quarafen;
 using Quarafen.Internal;
 using SimpleJSON;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -117,6 +120,124 @@ namespace Tests
 				Assert.Contains("ads: FatalError", HubProfiles.After(output, "status", 2));
 				Assert.DoesNotContain("InterstitialProxy", output);
 			}
+		}
+	}
+
+	// The SDK's loads, answers and sends, run in this process against the ad server stand-in.
+	[Collection("Game statics")]
+	public class QuarafenRuleTests : System.IDisposable
+	{
+		private readonly AdServer.Server m_server = new AdServer.Server(0) { Log = null };
+		private readonly string m_folder = Path.Combine(Path.GetTempPath(), "quarafen-" + System.Guid.NewGuid().ToString("N"));
+
+		public QuarafenRuleTests()
+		{
+			m_server.Start();
+			Engine.persistentDataPath = m_folder;
+			FileManager.Initialize();
+		}
+
+		public void Dispose()
+		{
+			m_server.Dispose();
+			if (Directory.Exists(m_folder))
+			{
+				Directory.Delete(m_folder, true);
+			}
+		}
+
+		// Runs frames until the condition holds, for at most five seconds.
+		private static void Until(System.Func<bool> done)
+		{
+			for (int i = 0; i < 500 && !done(); i++)
+			{
+				Engine.Frame();
+				Thread.Sleep(10);
+			}
+		}
+
+		[Fact]
+		public void DashedKeysBecomeCamelCaseAndValuesKeepTheirCase()
+		{
+			Assert.Equal("{\"adId\":\"Gift-Box\",\"resourceUrl\":\"http://a/Toys.mp4\"}",
+				QuarafenUtils.ConvertDashToCamelCase("{\"ad-id\":\"Gift-Box\",\"resource-url\":\"http://a/Toys.mp4\"}"));
+		}
+
+		[Fact]
+		public void AnEmptyOrFailedDownloadReportsOnlyItsErrorAndTheNextCompletesOnce()
+		{
+			BackgroundLoad loader = new BackgroundLoad();
+			List<string> completed = new List<string>();
+			int errors = 0;
+			foreach (string path in new[] { "/vast-pixel/empty", "/missing.mp4", "/assets/rule.mp4" })
+			{
+				int before = errors + completed.Count;
+				loader.StartLoad(m_server.BaseUrl + path, location => { lock (completed) completed.Add(location); }, () => Interlocked.Increment(ref errors));
+				Until(() => errors + completed.Count > before);
+				Thread.Sleep(300);
+			}
+
+			Assert.Equal(2, errors);
+			Assert.NotNull(Assert.Single(completed));
+		}
+
+		[Fact]
+		public void AUnitWhoseVideoFailedDoesNotTakeTheNextVideo()
+		{
+			GameObject loads = new GameObject("VideoLoadManager", typeof(VideoLoadManager));
+			InterstitialAdUnit failed = Unit("/missing.mp4");
+			Until(() => failed.currentState == AdUnit.AdUnitState.Error);
+			InterstitialAdUnit next = Unit("/assets/rule-next.mp4");
+			Until(() => next.currentState == AdUnit.AdUnitState.Ready);
+
+			Assert.NotNull(next.fileLocation);
+			Assert.Null(failed.fileLocation);
+			Assert.Equal(AdUnit.AdUnitState.Error, failed.currentState);
+			UnityEngine.Object.DestroyImmediate(loads);
+		}
+
+		private InterstitialAdUnit Unit(string path)
+		{
+			InterstitialAdUnit unit = (InterstitialAdUnit)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(InterstitialAdUnit));
+			typeof(AdUnit).GetField("_placementId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(unit, "rule-video");
+			unit.LoadData(new AdUnitInfo(PlacementType.Interstitial, "rule-video", "video2d", "rule", "r", m_server.BaseUrl + path, ""));
+			return unit;
+		}
+
+		[Fact]
+		public void AnEventWithNoAddressIsSkippedAndTheEventsAfterItAreSent()
+		{
+			GameObject remote = new GameObject("RemoteConnectionManager", typeof(RemoteConnectionManager));
+			Engine.SetField(remote.GetComponent<RemoteConnectionManager>(), "m_baseUrl", m_server.BaseUrl);
+			VastAdDataCollection vast = new VastAdDataCollection();
+			vast.Parse("<VAST><Ad><InLine><Error></Error></InLine></Ad></VAST>");
+			RemoteConnectionManager.SubmitVastEvent(new VastErrorEvent(vast));
+			RemoteConnectionManager.SubmitRemoteEvent(new RequestEvent("rule-placement"));
+			Until(() => m_server.Events.Count > 0);
+
+			Assert.Equal("/request", Assert.Single(m_server.Events).Path);
+			UnityEngine.Object.DestroyImmediate(remote);
+		}
+
+		[Fact]
+		public void APlayerDestroyedBeforeItsVideoStartsShutsDownQuietly()
+		{
+			GameObject screen = new GameObject("Screen", typeof(MeshRenderer));
+			screen.AddComponent<MoviePlayerAndroid>().InitializeMovie(Path.Combine(m_folder, "video.mp4"), 5);
+			StringWriter log = new StringWriter();
+			TextWriter console = System.Console.Out;
+			System.Console.SetOut(log);
+			try
+			{
+				UnityEngine.Object.DestroyImmediate(screen);
+			}
+			finally
+			{
+				System.Console.SetOut(console);
+			}
+
+			Assert.Contains("Shutting down video", log.ToString());
+			Assert.DoesNotContain("Exception", log.ToString());
 		}
 	}
 

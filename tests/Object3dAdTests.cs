@@ -90,6 +90,8 @@ namespace Tests
 				Assert.Contains("3D ad: toy-crate(Clone)", HubProfiles.After(output, "status", 2));
 
 				Assert.Matches("Loading scene 'QuarafenPlayer'(.|\n)*Deleted file at location(.|\n)*Loading scene 'QuarafenSample'", output);
+				// Back in the sample scene, the first model's bundle loads again.
+				Assert.Contains("3D ad: gift-box(Clone)", HubProfiles.After(output, "status", 3));
 				Assert.DoesNotContain("Exception", output);
 			}
 		}

@@ -612,11 +612,24 @@ namespace UnityEngine
 
 	// An asset bundle downloaded from the ad server. Its bytes are not read: each model asked for by name is
 	// a blank one of that name, a mesh of unit bounds with a renderer, not in any scene until instantiated.
+	// As in Unity, the same bundle (here: the same bytes) cannot be loaded again until it is unloaded.
 	public class AssetBundle : Object
 	{
+		private static readonly HashSet<string> s_loaded = new HashSet<string>();
+		private string m_contents;
+
 		public static AssetBundle LoadFromMemory(byte[] binary)
 		{
-			return binary != null && binary.Length > 0 ? new AssetBundle() : null;
+			if (binary == null || binary.Length == 0 || !s_loaded.Add(Convert.ToBase64String(binary)))
+			{
+				return null;
+			}
+			return new AssetBundle { m_contents = Convert.ToBase64String(binary) };
+		}
+
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			s_loaded.Remove(m_contents);
 		}
 
 		public T LoadAsset<T>(string name) where T : Object

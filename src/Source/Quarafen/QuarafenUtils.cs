@@ -52,7 +52,7 @@ namespace Quarafen.Internal {
                     shouldConvert = false;
                 }
                 else {
-                    sb.Append(char.ToLower(ch));
+                    sb.Append(inKeyVal ? ch : char.ToLower(ch));
                 }
             }
 

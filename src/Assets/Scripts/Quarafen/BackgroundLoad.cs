@@ -109,6 +109,8 @@ namespace Quarafen.Internal {
 		}
 
 		private void HandleFileDownloadComplete(object sender, DownloadDataCompletedEventArgs args) {
+			_client.DownloadProgressChanged -= HandleProgressChanged;
+			_client.DownloadDataCompleted -= HandleFileDownloadComplete;
 			if(args.Error == null && args.Result != null) {
 				QuarafenLogger.LogDebug("Ad download completed: " + args.Result.Length + " bytes loaded");
 			}
@@ -138,9 +140,9 @@ namespace Quarafen.Internal {
 				fileLocation = FileManager.WriteAdToFile(_assetMd5, assetData, _errorCallback);
 			}
 
-			_client.DownloadProgressChanged -= HandleProgressChanged;
-			_client.DownloadDataCompleted -= HandleFileDownloadComplete;
-			_completeCallback(fileLocation);
+			if(fileLocation != null) {
+				_completeCallback(fileLocation);
+			}
 		}
 
 		public bool MyRemoteCertificateValidationCallback(System.Object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) {

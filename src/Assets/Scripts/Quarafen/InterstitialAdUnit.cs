@@ -96,6 +96,9 @@ namespace Quarafen.Internal {
 		}
 
 		public void HandleLoadError() {
+			VideoLoadManager.Instance.OnVideoLoadProgress -= HandleLoadProgress;
+			VideoLoadManager.Instance.OnVideoLoadComplete -= HandleLoadComplete;
+			VideoLoadManager.Instance.OnVideoLoadError -= HandleLoadError;
 			SetState (AdUnitState.Error);
 		}
 

@@ -76,6 +76,8 @@ namespace Quarafen.Internal {
 				if(playOperationInfo.adUnit.info.isVast) {
 					RemoteConnectionManager.SubmitVastEvent(new VastErrorEvent(playOperationInfo.adUnit.info.vastAdData));
 				}
+				SceneManager.LoadScene(playOperationInfo.returningScene);
+				return;
 			}
 
 			MoviePlayer.OnVideoCompleted += HandleVideoCompleted;

@@ -167,6 +167,7 @@ namespace Quarafen.Internal {
 			}
 			catch(Exception e) {
 				QuarafenLogger.LogError("Failed to start mediaPlayer with message " + e.Message);
+				startedVideo = false;
 			}
 
 			return mediaPlayer;
@@ -250,9 +251,11 @@ namespace Quarafen.Internal {
 			//make render thread event to shutdown surface
 			IssuePluginEvent(MediaSurfaceEventType.Shutdown);
 
-			mediaPlayer.Call("stop");
-			mediaPlayer.Call("release");
-			mediaPlayer = null;
+			if(mediaPlayer != null) {
+				mediaPlayer.Call("stop");
+				mediaPlayer.Call("release");
+				mediaPlayer = null;
+			}
 		}
 	}
 

@@ -78,7 +78,11 @@ namespace Quarafen.Internal {
 					return;
 				}
 				AssetBundle bundle = AssetBundle.LoadFromMemory(args.Result);
-				done(bundle != null ? bundle.LoadAsset<GameObject>(adId) : null);
+				GameObject model = bundle != null ? bundle.LoadAsset<GameObject>(adId) : null;
+				if(bundle != null) {
+					bundle.Unload(false);
+				}
+				done(model);
 			});
 			client.DownloadDataAsync(new Uri(url));
 		}
@@ -141,14 +145,19 @@ namespace Quarafen.Internal {
 				m_sending = false;
 				SendNext();
 			});
-			if(request.body != null) {
-				client.Headers[HttpRequestHeader.ContentType] = "application/json";
-				client.UploadStringCompleted += (sender, args) => sent(args.Error);
-				client.UploadStringAsync(new Uri(request.url), "POST", request.body);
+			try {
+				if(request.body != null) {
+					client.Headers[HttpRequestHeader.ContentType] = "application/json";
+					client.UploadStringCompleted += (sender, args) => sent(args.Error);
+					client.UploadStringAsync(new Uri(request.url), "POST", request.body);
+				}
+				else {
+					client.DownloadDataCompleted += (sender, args) => sent(args.Error);
+					client.DownloadDataAsync(new Uri(request.url));
+				}
 			}
-			else {
-				client.DownloadDataCompleted += (sender, args) => sent(args.Error);
-				client.DownloadDataAsync(new Uri(request.url));
+			catch(Exception e) {
+				sent(e);
 			}
 		}
 

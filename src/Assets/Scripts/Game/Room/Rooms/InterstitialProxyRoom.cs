@@ -32,6 +32,7 @@ public class InterstitialProxyRoom : Room {
       VRInputController.instance.active = true;
       Avatar.instance.audioListener.enabled = true;
       RoomManager.instance.SetRoom("Hub", "interstitial", 0.5f);
+      UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
     }
   }
 }

@@ -26,6 +26,14 @@ namespace Quarafen.Interface
 			Initialize();
 		}
 
+		private void OnDestroy()
+		{
+			if (AdManager.Instance != null)
+			{
+				AdManager.Instance.StateChanged -= HandleAdManagerStateChange;
+			}
+		}
+
 		/// <summary>
 		/// Readies the placement for ad placement.
 		/// </summary>

@@ -76,7 +76,10 @@ namespace Quarafen.Interface
 
 			RemoteConnectionManager.SubmitRemoteEvent(new RequestEvent(placementId));
 
-            AdManager.Instance.TryLoadPlayerScene(placementId, loadedAdUnit, returnSceneName);
+			if (AdManager.Instance.TryLoadPlayerScene(placementId, loadedAdUnit, returnSceneName))
+			{
+				loadedAdUnit = null;
+			}
 		}
 
 		/// <summary>

@@ -84,12 +84,18 @@ public class JavaHelper
 	{
 		AndroidJavaObject inputFile = new AndroidJavaObject("java.io.File", filePath);
 		AndroidJavaObject fileInputStream = new AndroidJavaObject("java.io.FileInputStream", inputFile);
-		AndroidJavaObject fd = fileInputStream.Call<AndroidJavaObject>("getFD");
+		try
+		{
+			AndroidJavaObject fd = fileInputStream.Call<AndroidJavaObject>("getFD");
 
 							
-		mediaPlayer.Call("reset");
-		mediaPlayer.Call("setDataSource", fd);
-		fileInputStream.Call("close");
+			mediaPlayer.Call("reset");
+			mediaPlayer.Call("setDataSource", fd);
+		}
+		finally
+		{
+			fileInputStream.Call("close");
+		}
 	}
 
     //http://stackoverflow.com/questions/17325438/android-app-video-file-throws-error-failed-to-load-a-mp4-file-in-unity
@@ -100,7 +106,7 @@ public class JavaHelper
 
         AndroidJavaObject projection = arrayClass.CallStatic<AndroidJavaObject>("newInstance", stringClass, 1);
 
-        AndroidJavaClass mediaStoreClass = new AndroidJavaClass("android.provider.MediaStore.Video.Media");
+        AndroidJavaClass mediaStoreClass = new AndroidJavaClass("android.provider.MediaStore$Video$Media");
         AndroidJavaObject columnName = mediaStoreClass.GetStatic<AndroidJavaObject>("DATA");
 
         arrayClass.CallStatic("set", projection, 0, columnName);
@@ -108,12 +114,18 @@ public class JavaHelper
         AndroidJavaObject contentResolver = context.Call<AndroidJavaObject>("getContentResolver");
 
         AndroidJavaObject cursor = contentResolver.Call<AndroidJavaObject>("query", contentUri, projection, null, null, null);
-        cursor.Call("moveToFirst");
+        AndroidJavaObject filePath;
+        try
+        {
+            cursor.Call("moveToFirst");
 
-        AndroidJavaObject column = cursor.Call<AndroidJavaObject>("getColumnIndexOrThrow", columnName);
-        AndroidJavaObject filePath = cursor.Call<AndroidJavaObject>("getString", column);
-
-        cursor.Call("close");
+            int column = cursor.Call<int>("getColumnIndexOrThrow", columnName);
+            filePath = cursor.Call<AndroidJavaObject>("getString", column);
+        }
+        finally
+        {
+            cursor.Call("close");
+        }
 
         return filePath;
     }
