@@ -148,4 +148,45 @@ namespace Tests
 			Assert.Equal(status, chosen.ToString());
 		}
 	}
+
+	// The machines' buttons, and the food machine in a scene without a bowl, set up as the room does.
+	[Collection("Game statics")]
+	public class MachineButtonTests
+	{
+		private static PhysicalButton Button(string name, Transform parent, Material normal)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent, false);
+			go.AddComponent<MeshRenderer>();
+			PhysicalButton button = go.AddComponent<PhysicalButton>();
+			Engine.SetField(button, "m_normalMaterial", normal);
+			Engine.SetField(button, "m_animateEmissive", true);
+			typeof(PhysicalButton).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(button, null);
+			return button;
+		}
+
+		[Fact]
+		public void AHighlightedButtonLightsOnlyItselfAndFoodCanNotBeSelectedWithoutABowl()
+		{
+			Material shared = new Material();
+			GameObject machine = new GameObject("FoodSelectionMachine");
+			PhysicalButton select = Button("SelectButton", machine.transform, shared);
+			PhysicalButton next = Button("NextButton", machine.transform, shared);
+			Button("PrevButton", machine.transform, shared);
+			typeof(PhysicalButton).GetMethod("OnGazeEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(next, null);
+			Assert.Equal(Color.red, next.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
+			Assert.NotEqual(Color.red, select.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
+
+			Config.instance.Load("XML/Config.xml");
+			Engine.persistentDataPath = Path.Combine(Path.GetTempPath(), "garbevel-" + Guid.NewGuid().ToString("N"));
+			Profile.instance.Load();
+			Profile.instance.progressGates.SetOpen(FoodSelectionMachine.PROGRESS_GATE_ID, true);
+			new GameObject("FoodItemManager").AddComponent<FoodItemManager>().Init();
+			FoodSelectionMachine food = machine.AddComponent<FoodSelectionMachine>();
+			typeof(FoodSelectionMachine).GetMethod("OnInit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(food, null);
+			food.Update();
+			Assert.False(select.isEnabled);
+			UnityEngine.Object.DestroyImmediate(machine);
+		}
+	}
 }

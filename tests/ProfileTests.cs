@@ -71,15 +71,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void FoodStockNeverGoesBelowNoneAndAProfileWithoutTheHubKeepsItsResetValues()
+		public void FoodStockNeverGoesBelowNoneAndAProfileWithoutTheHubOrTheEnemyLooksKeepsItsResetValues()
 		{
 			Directory.CreateDirectory(m_folder);
 			string saved = Profiles.Pet(xp: 5, introOpen: true);
-			File.WriteAllText(Profile.instance.path, saved.Substring(0, saved.Length - 1) + ",\"foodItems\":{\"fish\":\"2\"}}");
+			File.WriteAllText(Profile.instance.path, saved.Substring(0, saved.Length - 1) + ",\"foodItems\":{\"fish\":\"2\"},\"battle\":{\"enemyPower\":\"3\"}}");
 			Profile profile = Profile.instance;
 			profile.Load();
 			Assert.Equal(5, profile.pet.xp);
 			Assert.Equal("", profile.hub.teleporterID);
+			Assert.Equal(3.0f, profile.battle.enemyPower);
+			Assert.Equal("", profile.battle.enemySkin);
+			Assert.Equal("", profile.battle.enemyPatternColor);
 			Assert.True((DateTime.UtcNow - profile.pet.birthdate).TotalMinutes < 1);
 
 			Assert.Equal(2, profile.foodItems.GetCount("fish"));

@@ -312,6 +312,17 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, object> m_properties = new Dictionary<string, object>();
 
+		public Material()
+		{
+		}
+
+		// A copy with the source's shader and properties.
+		public Material(Material source)
+		{
+			m_properties = new Dictionary<string, object>(source.m_properties);
+			shader = source.shader;
+		}
+
 		public Color color
 		{
 			get
@@ -337,6 +348,12 @@ namespace UnityEngine
 		public void SetColor(string propertyName, Color value)
 		{
 			m_properties[propertyName] = value;
+		}
+
+		public Color GetColor(string propertyName)
+		{
+			object value;
+			return m_properties.TryGetValue(propertyName, out value) ? (Color)value : default(Color);
 		}
 
 		public void SetTexture(string propertyName, Texture value)

@@ -96,6 +96,11 @@ public class PhysicalButton : GazeTarget
         // Get renderers.
         m_visualRenderers = m_visual.GetComponentsInChildren<Renderer>(true);
 
+        // Use copies of the materials, so the emissive colour animated here doesn't light other buttons sharing them.
+        m_normalMaterial = m_normalMaterial != null ? new Material(m_normalMaterial) : null;
+        m_selectedMaterial = m_selectedMaterial != null ? new Material(m_selectedMaterial) : null;
+        m_disabledMaterial = m_disabledMaterial != null ? new Material(m_disabledMaterial) : null;
+
         SetState(State.IDLE);
     }
 
@@ -162,7 +167,7 @@ public class PhysicalButton : GazeTarget
                     {
                         m_currentMaterial.SetColor(
                             "_EmissionColor",
-                            Easing.Apply(m_emissiveAnimationColor, Color.black, m_timer, PRESSING_DURATION, EasingType.OUT_CUBIC)
+                            Easing.Apply(m_emissiveAnimationColor, Color.black, m_timer, RESETTING_DURATION, EasingType.OUT_CUBIC)
                         );
                     }
 
@@ -170,7 +175,7 @@ public class PhysicalButton : GazeTarget
                     // Update press animation to animate back to position.
                     m_visual.transform.localPosition =
                         m_visualOriginalPosition +
-                        Easing.Apply(m_pressAnimationOffset, Vector3.zero, m_timer, PRESSING_DURATION, EasingType.IN_CUBIC);
+                        Easing.Apply(m_pressAnimationOffset, Vector3.zero, m_timer, RESETTING_DURATION, EasingType.IN_CUBIC);
                     
                     // Should the animation be completed?
                     if (m_timer >= RESETTING_DURATION)

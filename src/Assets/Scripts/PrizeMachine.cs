@@ -134,6 +134,10 @@ public class PrizeMachine : TeleporterActivatedMachine
 
             // Generate prize object under the prize locator.
             m_prize = Prize.Create(reward, m_prizeLocator);
+            if (m_prize == null)
+            {
+                return;
+            }
             m_prize.interactable = false;
 
             // Transition to an active state.

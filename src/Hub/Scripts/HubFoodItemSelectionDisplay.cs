@@ -184,7 +184,7 @@ public class HubFoodItemSelectionDisplay : TeleporterActivatedDisplay
 			positive.gameObject.SetActive( false );
 			negative.gameObject.SetActive( true );
 
-			negative.sizeDelta = new Vector2( positive.sizeDelta.x, -BAR_HEIGHT_FULL * val / m_itemMaxValue );
+			negative.sizeDelta = new Vector2( negative.sizeDelta.x, -BAR_HEIGHT_FULL * val / m_itemMaxValue );
 		}
 	}
 

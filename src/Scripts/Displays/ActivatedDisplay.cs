@@ -81,6 +81,9 @@ public abstract class ActivatedDisplay : Display {
         }
         m_preActivationDelayDuration = delayDuration;
         m_activatingDuration         = animationDuration;
+        if ( immediately ) {
+            OnPreActivation();
+        }
         SetActivationState ( immediately ?  ActivationState.ACTIVE : ActivationState.PRE_ACTIVATION_DELAY );
     }
 

@@ -24,6 +24,10 @@ public abstract class Display : MonoBehaviour {
         Room.OnLoaded += OnRoomLoaded;
     }
 
+    public void OnDestroy() {
+        Room.OnLoaded -= OnRoomLoaded;
+    }
+
     //--------------------------------------------------------------------------
     public bool interactable {
         get {

@@ -78,7 +78,7 @@ public class FoodSelectionMachine : TeleporterActivatedMachine
 		if (!m_intro)
 		{
 			FoodItemProperties fip = FoodItemManager.instance.foodItems[m_currentItemIndex];
-			m_selectButton.isEnabled = fip != null && (m_foodBowl == null || m_foodBowl.foodItem == null) && (fip.isDefault || Profile.instance.foodItems.GetCount(fip.id) > 0);
+			m_selectButton.isEnabled = fip != null && (m_foodBowl != null && m_foodBowl.foodItem == null) && (fip.isDefault || Profile.instance.foodItems.GetCount(fip.id) > 0);
 		}
 	}
 
@@ -91,7 +91,7 @@ public class FoodSelectionMachine : TeleporterActivatedMachine
 			Profile.instance.Save();
 
 			FoodItemProperties fip = FoodItemManager.instance.foodItems[m_currentItemIndex];
-			m_selectButton.isEnabled = fip != null && (m_foodBowl == null || m_foodBowl.foodItem == null) && (fip.isDefault || Profile.instance.foodItems.GetCount(fip.id) > 0);
+			m_selectButton.isEnabled = fip != null && (m_foodBowl != null && m_foodBowl.foodItem == null) && (fip.isDefault || Profile.instance.foodItems.GetCount(fip.id) > 0);
 		}
 		else
 		{
@@ -122,7 +122,7 @@ public class FoodSelectionMachine : TeleporterActivatedMachine
 		Profile.instance.hub.foodSelectionMachine = m_currentItemIndex;
 
 		FoodItemProperties fip = FoodItemManager.instance.foodItems[m_currentItemIndex];
-		m_selectButton.isEnabled = fip != null && (m_foodBowl == null || m_foodBowl.foodItem == null) && (fip.isDefault || Profile.instance.foodItems.GetCount(fip.id) > 0);
+		m_selectButton.isEnabled = fip != null && (m_foodBowl != null && m_foodBowl.foodItem == null) && (fip.isDefault || Profile.instance.foodItems.GetCount(fip.id) > 0);
 	}
 		#endregion // Private methods
 }

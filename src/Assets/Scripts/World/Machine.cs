@@ -18,6 +18,11 @@ public abstract class Machine : MonoBehaviour
 		Room.OnLoaded += OnRoomLoaded;
 	}
 
+	public void OnDestroy()
+	{
+		Room.OnLoaded -= OnRoomLoaded;
+	}
+
 	public virtual bool interactable
 	{
 		get

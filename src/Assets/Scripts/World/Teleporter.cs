@@ -62,11 +62,11 @@ public class Teleporter : GazeTarget
 
 	public void Awake()
 	{
+		m_colliders = GetComponentsInChildren<Collider>();
 	}
 
 	public void Start()
 	{
-		m_colliders = GetComponentsInChildren<Collider>();
 		SetState(State.READY);
 	}
 

@@ -41,9 +41,15 @@ public class ProfileBattle : ProfileEntry {
     if(data["enemyPower"] != null) {
       enemyPower = data["enemyPower"].AsFloat;
     }
-    enemySkin = data["enemySkin"];
-    enemyPattern = data["enemyPattern"];
-    enemyPatternColor = data["enemyPatternColor"];
+    if(data["enemySkin"] != null) {
+      enemySkin = data["enemySkin"];
+    }
+    if(data["enemyPattern"] != null) {
+      enemyPattern = data["enemyPattern"];
+    }
+    if(data["enemyPatternColor"] != null) {
+      enemyPatternColor = data["enemyPatternColor"];
+    }
   }
 
   public override JSONNode Save(System.DateTime timestamp = default(System.DateTime)) {

@@ -29,6 +29,9 @@ public class IntroRoom : Room {
 
       Profile.instance.progressGates.SetOpen(PROGRESS_GATE_ID, true);
       Profile.instance.Save();
+
+      // Only once: the room is switching.
+      enabled = false;
     }
   }
 }

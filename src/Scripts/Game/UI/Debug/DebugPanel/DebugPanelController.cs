@@ -224,7 +224,7 @@ public class DebugPanelController : MonoBehaviour
         float angleRange = m_displayAngleDelta * m_displays.Length / m_displayRows;
         float totalRowSpacing = m_displayRows * m_displayRowSpacing;
 
-        int displaysPerRow = m_displays.Length / m_displayRows;
+        int displaysPerRow = Mathf.Max(1, m_displays.Length / m_displayRows);
         for (int i = 0; i < m_displays.Length; ++i)
         {
             int row = i / displaysPerRow;
