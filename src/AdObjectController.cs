@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Quarafen.Interface;
 
-// AdObjectController implementation.
 public class AdObjectController : MonoBehaviour
 {
 	public delegate void ObjectAppearedEventHandler(AdObjectController controller);

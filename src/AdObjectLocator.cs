@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// AdObjectLocator implementation.
 public class AdObjectLocator : Locator
 {
     [SerializeField] private Teleporter[] m_teleporters;

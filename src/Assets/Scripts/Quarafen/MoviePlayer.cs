@@ -138,7 +138,7 @@ namespace Quarafen.Internal {
 		//initializes the video
 		private AndroidJavaObject StartVideoPlayerOnTextureId(int texWidth, int texHeight, string mediaPath) {
 			QuarafenLogger.LogDeveloper("MoviePlayer: StartVideoPlayerOnTextureId");
-			OVR_Media_Surface_SetTextureParms(textureWidth, texHeight);
+			OVR_Media_Surface_SetTextureParms(texWidth, texHeight);
 			IntPtr androidSurface = OVR_Media_Surface_GetObject();
 			AndroidJavaObject mediaPlayer = new AndroidJavaObject("android/media/MediaPlayer");
 

@@ -282,7 +282,6 @@ namespace Quarafen.Interface
 		private void OnDrawGizmos()
 		{
 			Gizmos.color = color;
-			transform.localScale = transform.localScale;
 			if (gizmoMesh != null)
 			{
                 Gizmos.DrawMesh(gizmoMesh, transform.position, transform.rotation, transform.localScale);

@@ -256,22 +256,22 @@ namespace Quarafen.Internal
                 return false;
             }
 
-            var header = Camera.main.transform;
-            var headerPos = header.position;
+            var head = Camera.main.transform;
+            var headPos = head.position;
             
-            var vecToTarget = target.transform.position - header.position;
-            var distanceToTarget = Vector3.Distance(target.transform.position, headerPos);
+            var vecToTarget = target.transform.position - head.position;
+            var distanceToTarget = Vector3.Distance(target.transform.position, headPos);
 
             if(distanceToTarget > maxDistance)
             {
                 return false;
             }
 
-            var headerVec = header.forward;
-            var centerToTarget = gameObject.transform.position - header.position;
+            var headForward = head.forward;
+            var centerToTarget = gameObject.transform.position - head.position;
             centerToTarget = centerToTarget.normalized;
 
-            var dot = Vector3.Dot(headerVec,centerToTarget);
+            var dot = Vector3.Dot(headForward,centerToTarget);
             if(dot < RemoteConnectionManager.gazeMinDotProduct)
             {
                 return false;
@@ -279,7 +279,7 @@ namespace Quarafen.Internal
 
 
             RaycastHit hit;
-            if(Physics.Raycast(headerPos,vecToTarget,out hit,distanceToTarget))
+            if(Physics.Raycast(headPos,vecToTarget,out hit,distanceToTarget))
             {
                 if(hit.collider == target)
                 {
@@ -297,8 +297,7 @@ namespace Quarafen.Internal
         {
             var screenHeight = (float)Screen.height;
 
-            var dist = diameter * Mathf.Rad2Deg * screenHeight  / (pixelSize * Camera.main.fieldOfView);
-            return dist;
+            return diameter * Mathf.Rad2Deg * screenHeight  / (pixelSize * Camera.main.fieldOfView);
         }
     }
 

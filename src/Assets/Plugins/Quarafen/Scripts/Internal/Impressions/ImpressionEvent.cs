@@ -189,11 +189,11 @@ namespace Quarafen.Internal
 
     public class LeaveGazeEvent : AnalyticsEvent
     {
-        public float timeInView = -1f;
+        public float timeInGaze = -1f;
 
-        public LeaveGazeEvent(AdUnitInfo data, float timeInView) : base(data)
+        public LeaveGazeEvent(AdUnitInfo data, float timeInGaze) : base(data)
         {
-            this.timeInView = timeInView;
+            this.timeInGaze = timeInGaze;
         }
 
         protected override string EventType { get { return "EndGaze"; } }
@@ -201,7 +201,7 @@ namespace Quarafen.Internal
         protected override QuarafenJson.RemoteEvent CreateJson()
         {
             var reJson = base.CreateJson();
-            reJson.timeMeasured = timeInView;
+            reJson.timeMeasured = timeInGaze;
             return reJson;
         }
     }

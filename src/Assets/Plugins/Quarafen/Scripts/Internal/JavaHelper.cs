@@ -28,12 +28,12 @@ public class JavaHelper
 		try
 		{
 			AndroidJavaClass buildVersion = new AndroidJavaClass("android.os.Build$VERSION");
-			AndroidJavaClass honeyCombClass = new AndroidJavaClass("android.os.Build$VERSION_CODES");
+			AndroidJavaClass versionCodesClass = new AndroidJavaClass("android.os.Build$VERSION_CODES");
 
 			int sdk = buildVersion.GetStatic<int>("SDK_INT");
-			int codes = honeyCombClass.GetStatic<int>("HONEYCOMB");
+			int honeycomb = versionCodesClass.GetStatic<int>("HONEYCOMB");
 
-			if (sdk < codes)
+			if (sdk < honeycomb)
 			{
 				try
 				{

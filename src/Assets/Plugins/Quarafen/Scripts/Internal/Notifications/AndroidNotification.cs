@@ -11,10 +11,10 @@ namespace Quarafen.Internal {
         {
             AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity");
-            string ljName = "com.unity3d.player.UnityPlayerNativeActivity";
+            string activityClassName = "com.unity3d.player.UnityPlayerNativeActivity";
 
             AndroidJavaClass notificationHelper = new AndroidJavaClass("io.quarafen.notificationhelper.NotificationHelper");
-            notificationHelper.CallStatic("SendNotification", currentActivity, UNIQUE_NOTIFICATION_ID++, title, message, url, ljName);
+            notificationHelper.CallStatic("SendNotification", currentActivity, UNIQUE_NOTIFICATION_ID++, title, message, url, activityClassName);
         }
     }
     #endif
