@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-// AttachmentManager implementation.
 public class AttachmentManager : ManagerBase
 {
 	private const string XML_PATH = "XML/Attachments.xml";

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml;
 
-// AttachmentProperties implementation.
 public class AttachmentProperties
 {
     public class Visual

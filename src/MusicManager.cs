@@ -3,7 +3,6 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 
-// MusicManager implementation.
 public class MusicManager : ManagerBase
 {
     // Constants.

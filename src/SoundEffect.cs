@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// SoundEffect implementation.
 public class SoundEffect : MonoBehaviour
 {
 	public delegate void OnFinished(SoundEffect effect);

@@ -3,7 +3,7 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 
-// SoundEffectManager implementation: plays sound effects by ID from a pool of sources.
+// Plays sound effects by ID from a pool of sources.
 public class SoundEffectManager : ManagerBase
 {
 	// Constants.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
 
-// SoundEffectTag implementation: how many sounds of a kind may play at once.
+// How many sounds of a kind may play at once.
 public class SoundEffectTag
 {
 	public SoundEffectTag(XmlNode xml)
@@ -29,7 +29,6 @@ public class SoundEffectTag
 	}
 }
 
-// SoundEffectProperties implementation.
 public class SoundEffectProperties
 {
 	public SoundEffectProperties(XmlNode xml, Dictionary<string, SoundEffectTag> tagsByID)

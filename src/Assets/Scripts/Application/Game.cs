@@ -28,7 +28,7 @@ public class Game : MonoBehaviour
 	{
 		ProfilePet pet = Profile.instance.pet;
 		int[] requiredXP = Config.instance.GetArray<int>("Evolution.RequiredXP");
-		if (!Profile.instance.progressGates.IsOpen("intro"))
+		if (!Profile.instance.progressGates.IsOpen(IntroRoom.PROGRESS_GATE_ID))
 		{
 			RoomManager.instance.SetRoom("Intro", 0.5f);
 		}
