@@ -25,7 +25,7 @@ public class Prize : GazeTarget
         }
 
         // Start with the base prefab, then add the desired model.
-        GameObject prefab = Instantiate(Resources.Load(PREFAB_PATH) as GameObject) as GameObject;
+        GameObject prefab = Instantiate(Resources.Load(PREFAB_PATH) as GameObject);
         prefab.name = string.Format("Prize ({0}, {1})", element.type.ToString().ToLower().Replace('_', ' '), element.id);
 
         GameObject model = null;

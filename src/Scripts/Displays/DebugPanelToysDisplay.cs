@@ -124,7 +124,6 @@ public class DebugPanelToysDisplay : DebugPanelDisplayBase
     //--------------------------------------------------------------------------
     private 
     void RefreshItem() {
-        bool kYES = true;
         m_itemTitle.text       = StringManager.instance.GetString( m_currentItem.name );
         m_itemDescription.text = StringManager.instance.GetString( m_currentItem.description );
         SetField( m_throwValueText, m_currentItem.throwHappiness );
@@ -135,7 +134,7 @@ public class DebugPanelToysDisplay : DebugPanelDisplayBase
             m_itemModel = null;
         }
 
-        m_itemModel = (GameObject)Object.Instantiate(Resources.Load(m_currentItem.model) as GameObject);
+        m_itemModel = Object.Instantiate(Resources.Load(m_currentItem.model) as GameObject);
         Object.Destroy( m_itemModel.GetComponent<Toy>() );
         Object.Destroy( m_itemModel.GetComponent<Rigidbody>());
         m_itemModel.transform.SetParent( m_itemLocator );
@@ -145,7 +144,7 @@ public class DebugPanelToysDisplay : DebugPanelDisplayBase
         Utils.SetLayer( m_itemModel.transform, "DebugToy");
 
         m_inventoryAddButton.gameObject.SetActive    (!Profile.instance.toys.Contains(m_currentItem.id) );
-        m_inventoryRemoveButton.gameObject.SetActive (Profile.instance.toys.Contains( m_currentItem.id ) == kYES );
+        m_inventoryRemoveButton.gameObject.SetActive (Profile.instance.toys.Contains( m_currentItem.id ) );
     }
 
 

@@ -11,7 +11,7 @@ public class HubFoodItemSelectionDisplayElement : MonoBehaviour {
     private const string       PREFAB_PATH = "Prefabs/UI/FoodItemSelectionElement";
 
     public static HubFoodItemSelectionDisplayElement Create( FoodItemProperties props, Transform parent ) {
-        GameObject obj = (GameObject)Instantiate( Resources.Load( PREFAB_PATH ) as GameObject );
+        GameObject obj = Instantiate( Resources.Load( PREFAB_PATH ) as GameObject );
 
         obj.transform.SetParent( parent );
         obj.transform.localPosition = Vector3.zero;
@@ -58,9 +58,8 @@ public class HubFoodItemSelectionDisplayElement : MonoBehaviour {
 
     public bool selected {
         set {
-            const bool kYES = true;
             m_frameNormal.gameObject.SetActive(!value);
-            m_frameSelected.gameObject.SetActive( value == kYES);
+            m_frameSelected.gameObject.SetActive( value);
         }
     }
 }

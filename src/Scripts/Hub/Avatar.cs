@@ -101,10 +101,10 @@ public class Avatar : MonoBehaviour
             m_interactionLocator.rotation = Quaternion.Euler(0, VRInputController.instance.transform.rotation.eulerAngles.y, 0);
 
             // Set position of interaction locator.
-            m_interactionLocator.position = VRInputController.instance.transform.position + INTERACTION_LOCATOR_RADIUS[(int)Profile.instance.pet.evolutionLevel] * m_interactionLocator.forward;
+            m_interactionLocator.position = VRInputController.instance.transform.position + INTERACTION_LOCATOR_RADIUS[Profile.instance.pet.evolutionLevel] * m_interactionLocator.forward;
             m_interactionLocator.position = new Vector3(m_interactionLocator.position.x, 0, m_interactionLocator.position.z);
             NavMeshHit hit;
-            if (NavMesh.SamplePosition(m_interactionLocator.position, out hit, INTERACTION_LOCATOR_RADIUS[(int)Profile.instance.pet.evolutionLevel], -1))
+            if (NavMesh.SamplePosition(m_interactionLocator.position, out hit, INTERACTION_LOCATOR_RADIUS[Profile.instance.pet.evolutionLevel], -1))
             {
                 m_interactionLocator.position = hit.position;
             }

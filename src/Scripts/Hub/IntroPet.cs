@@ -184,8 +184,8 @@ public class IntroPet : MonoBehaviour
                 
                 dir.y = 0;
 
-                Quaternion direction = Quaternion.LookRotation(dir);
-                transform.rotation = Quaternion.Slerp(transform.rotation, direction, speed);
+                Quaternion rotation = Quaternion.LookRotation(dir);
+                transform.rotation = Quaternion.Slerp(transform.rotation, rotation, speed);
     }
 
     private void OnAnimationEvent(PetAnimation anim, string param)

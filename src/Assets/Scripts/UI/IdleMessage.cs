@@ -226,32 +226,32 @@ public class IdleMessage : MonoBehaviour
         bool isFed = Profile.instance.pet.hunger > Config.instance.GetValue<float>("Stats.Hunger.IgnoreFoodBowlThreshold") / 100.0f &&
                      Profile.instance.pet.weight > Config.instance.GetValue<float>("Stats.Weight.UnderweightThreshold") / 100.0f;
 
-        float threshold = Profile.instance.pet.energy;
-        threshold = Mathf.Min(threshold, Profile.instance.pet.happiness);
+        float lowestStat = Profile.instance.pet.energy;
+        lowestStat = Mathf.Min(lowestStat, Profile.instance.pet.happiness);
         
         if (!isFed)
         {
-            threshold = Mathf.Min(threshold, Profile.instance.pet.hunger);
-            threshold = Mathf.Min(threshold, Profile.instance.pet.health);
+            lowestStat = Mathf.Min(lowestStat, Profile.instance.pet.hunger);
+            lowestStat = Mathf.Min(lowestStat, Profile.instance.pet.health);
         }
 
         if (System.DateTime.UtcNow >= Profile.instance.battle.date)
         {
             m_status = Status.BATTLE_READY;
         }
-        else if (Profile.instance.pet.energy <= threshold && Profile.instance.pet.energy <= Config.instance.GetValue<float>("IdleMessage.EnergyThreshold") / 100.0f) 
+        else if (Profile.instance.pet.energy <= lowestStat && Profile.instance.pet.energy <= Config.instance.GetValue<float>("IdleMessage.EnergyThreshold") / 100.0f) 
         {
             m_status = Status.TIRED;
         }
-        else if (Profile.instance.pet.happiness <= threshold && Profile.instance.pet.happiness <= Config.instance.GetValue<float>("IdleMessage.HappinessThreshold") / 100.0f)
+        else if (Profile.instance.pet.happiness <= lowestStat && Profile.instance.pet.happiness <= Config.instance.GetValue<float>("IdleMessage.HappinessThreshold") / 100.0f)
         {
             m_status = Status.SAD;
         }
-        else if (Profile.instance.pet.hunger <= threshold && !isFed && Profile.instance.pet.hunger <= Config.instance.GetValue<float>("IdleMessage.HungerThreshold") / 100.0f)
+        else if (Profile.instance.pet.hunger <= lowestStat && !isFed && Profile.instance.pet.hunger <= Config.instance.GetValue<float>("IdleMessage.HungerThreshold") / 100.0f)
         {
             m_status = Status.HUNGRY;
         }
-        else if (Profile.instance.pet.health <= threshold && !isFed && Profile.instance.pet.health <= Config.instance.GetValue<float>("IdleMessage.HealthThreshold") / 100.0f)
+        else if (Profile.instance.pet.health <= lowestStat && !isFed && Profile.instance.pet.health <= Config.instance.GetValue<float>("IdleMessage.HealthThreshold") / 100.0f)
         {
             m_status = Status.UNHEALTHY;
         }

@@ -172,7 +172,7 @@ public class IntroController : MonoBehaviour
 				break;
 			case State.MESSAGE_SHOWING:
 				{
-					m_machine.ActivateButton(991.0f);
+					m_machine.ActivateButton();
 				}
 				break;
 			case State.MESSAGE_DELAY:

@@ -225,7 +225,7 @@ public class Teleporter : GazeTarget
 			case State.TELEPORTING_FADING_IN:
 				{
 					Fader.instance.FadeIn(STATE_DURATION[(int)m_state]);
-					VisualEffectManager.instance.Play(string.Empty, transform.position, transform.rotation);
+					VisualEffectManager.instance.Play(ACTIVATION_VISUAL_EFFECT, transform.position, transform.rotation);
 					Avatar.instance.Move(transform.position);
 
 					if (OnActivated != null)

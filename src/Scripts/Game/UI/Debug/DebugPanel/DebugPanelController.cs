@@ -125,8 +125,8 @@ public class DebugPanelController : MonoBehaviour
 
     public void Update()
     {
-        bool isReady = VRInputController.instance.buttonDown;
-        if (isReady)
+        bool buttonDown = VRInputController.instance.buttonDown;
+        if (buttonDown)
         {            
             float elapsedSinceLastClick = (float)((DateTime.UtcNow - m_lastClickTimestamp).TotalSeconds);
             if (elapsedSinceLastClick <= DOUBLE_CLICK_DETECTION_TRHESHOLD_MAX)

@@ -80,7 +80,7 @@ Profile.instance.pet.skin = m_currentSkin.id;
 Profile.instance.pet.pattern = m_currentPattern.id;
 Profile.instance.pet.patternColor = m_currentPatternColor.id;
 
-Profile.instance.Save(default(System.DateTime));
+Profile.instance.Save();
 
 DebugPanelController.instance.Hide();
 Game.StartFlow();

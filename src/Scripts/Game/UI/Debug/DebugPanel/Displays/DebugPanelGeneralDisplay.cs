@@ -56,8 +56,6 @@ Room.OnLoaded -= OnRoomLoaded;
 
 protected override void OnActivated()
 {
-HubPetDebugUI hubPetDebugUI = FindObjectOfType<HubPetDebugUI>();
-
 Refresh();
 }
 
